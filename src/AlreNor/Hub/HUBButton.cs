@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace AlreNor.Hub
+{
+	public class HUBButton : MonoBehaviour
+	{
+		[SerializeField] Color ButtonSelect;
+		[SerializeField] Color ButtonUnSelect;
+		[SerializeField] Color IconSelect;
+		[SerializeField] Color IconUnSelect;
+
+		[SerializeField] Image icon;
+		[SerializeField] Image button;
+		[SerializeField] Text text;
+	   
+		/// <summary>
+		/// The label shares the icon colors.
+		/// </summary>
+		public void SetValue(bool val) {
+			if (button != null)
+				button.color = val ? ButtonSelect : ButtonUnSelect;
+
+			if (icon != null)
+				icon.color = val ? IconSelect : IconUnSelect;
+
+			if (text != null)
+				text.color = val ? IconSelect : IconUnSelect;
+		}
+	}
+}

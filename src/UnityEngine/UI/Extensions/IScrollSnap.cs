@@ -1,0 +1,14 @@
+using UnityEngine;
+ namespace UnityEngine.UI.Extensions
+{
+    /// <summary>
+    /// No access modifier, so this interface is internal to its assembly.
+    /// </summary>
+    interface IScrollSnap
+    {
+        void ChangePage(int page);
+        void SetLerp(bool value);
+        int CurrentPage();
+        void StartScreenChange();
+    }
+}
