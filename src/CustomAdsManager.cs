@@ -7,6 +7,7 @@ using AlreNor.Services.DevTools.EventListener;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.ExternalServices.Analytics;
 using RSG;
+using GameEvents = Statics.OldGameEvents;
 
 /// <summary>
 /// Each rewarded flow below follows the same pattern. It opens the "ADS" menu and waits on the ad

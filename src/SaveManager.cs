@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using AlreNor.Libs;
 using AlreNor.Libs.JSON;
-using AlreNor.Managers;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools;
+using Cache = AlreNor.Services.DevTools.Cache;
 
 /// <summary>
 /// Every setter writes its field and then calls Save, so a single assignment is persisted at once.

@@ -1,6 +1,7 @@
 using AlreNor.Services.MetaGame;
 using MobileConsole;
 using Shell.AlreNorSDK.Services.MetaGame.LocalNotifications;
+using LocalNotification = AlreNor.Services.MetaGame.LocalNotification;
 using UnityEngine;
 
 [ExecutableCommand(name = "Notif/Send TestNotif")]

@@ -1,14 +1,11 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using AlreNor.Tools.Unity;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Services.ExternalServices.Analytics;
 using AlreNor.Template;
 using AlreNor.Tools;
-using AlreNor.Services.ExternalServices.Crm;
-using AlreNor.Tools.Disposable;
 
 namespace AlreNor.Hub
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using AlreNor.Tools.Unity;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Services.ExternalServices.Analytics;

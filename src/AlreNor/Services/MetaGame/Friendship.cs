@@ -2,7 +2,6 @@ using RSG;
 using System.Collections.Generic;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Tools.Facebook;
-using AlreNor.Services.DevTools.LogSystem;
 using AlreNor.Libs.JSON;
 
 

@@ -1,10 +1,8 @@
 using System;
-using com.adjust.sdk;
 using AlreNor.Services.ExternalServices.Analytics;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.DevTools;
 using UnityEngine;
-using AlreNor.Services.Navigation;
 using RSG;
 using AlreNor.Services.DevTools.EventListener;
 

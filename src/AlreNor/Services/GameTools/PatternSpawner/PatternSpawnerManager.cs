@@ -4,6 +4,7 @@ using System.Linq;
 using AlreNor.Tools.Extensions;
 using RSG;
 using UnityEngine;
+using LAW_TYPE = global::PatternSpawner.LAW_TYPE;
 
 namespace AlreNor.Services.GameTools.PatternSpawner
 {

@@ -1,9 +1,9 @@
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
+using Cache = AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.GamingCloud;
 using AlreNor.Services.MetaGame.Achievements.Model;
 using RSG;
-using UnityEngine.Scripting;
 
 namespace AlreNor.Services.MetaGame.Achievements
 {

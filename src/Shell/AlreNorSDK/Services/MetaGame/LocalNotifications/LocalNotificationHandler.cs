@@ -2,7 +2,6 @@ using UnityEngine;
 using AlreNor.Services.MetaGame;
 using AlreNor.Services.MetaGame.LocalNotification;
 using System.Collections.Generic;
-using UnityEngine.Assertions;
 
 namespace Shell.AlreNorSDK.Services.MetaGame.LocalNotifications
 {

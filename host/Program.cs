@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using AlreNor.Services.GamingCloud;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: settings, the game's server stand-in on loopback, the race scene, then host
+    /// actions read from standard input, one a line.
+    ///   dotnet run --project host -- [--prefs PATH] [--server-data FILE] &lt; actions.txt
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string prefs = "playerprefs.json";
+            string serverData = Path.Combine(AppContext.BaseDirectory, "server-data.json");
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
+                else if (args[i] == "--server-data" && i + 1 < args.Length) serverData = args[++i];
+                else
+                {
+                    Console.Error.WriteLine("usage: Host [--prefs PATH] [--server-data FILE] < actions");
+                    return 2;
+                }
+            }
+
+            PlayerPrefs.FilePath = Path.GetFullPath(prefs);
+            Application.productName = "Marble Trax";
+
+            GameServerStandIn server = new GameServerStandIn();
+            if (File.Exists(serverData)) server.LoadRoutes(serverData);
+            WorkspaceSettings.ServerUrl = server.Start();
+            Console.WriteLine("[host] prefs " + PlayerPrefs.FilePath + ", server " + WorkspaceSettings.ServerUrl);
+
+            RaceScene scene = RaceScene.Build();
+            HostSession session = new HostSession(scene);
+
+            int failures = 0;
+            string line;
+            while (!session.Quit && (line = Console.In.ReadLine()) != null)
+            {
+                if (!session.Execute(line)) failures++;
+            }
+
+            server.Stop();
+            Console.WriteLine("[host] end" + (failures > 0 ? " (" + failures + " actions failed)" : ""));
+            return failures > 0 ? 1 : 0;
+        }
+    }
+}

@@ -1,0 +1,371 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AlreNor.Services.ExternalServices.Ads;
+using Com.LuisPedroFonseca.ProCamera2D;
+using PatternSpawner;
+using Shell.AlreNorSDK.Services.MetaGame.LocalNotifications;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The race scene, built from the project's classes as the saved scene holds them. The objects
+    /// are made under an inactive root, their serialized fields filled (SceneFiller) and validated
+    /// (OnValidate, as the editor does), then the root is activated: Awake and OnEnable run as on
+    /// scene load, Start on the first frame.
+    /// </summary>
+    public class RaceScene
+    {
+        public const int GoalLayer = 11;
+
+        /// <summary>The scene's objects.</summary>
+        public GameObject Root { get; private set; }
+
+        /// <summary>Prefab assets: kept under an inactive object outside the scene.</summary>
+        public GameObject Prefabs { get; private set; }
+
+        /// <summary>The upgrade assets by name (wave, blob, fever, freeze, monet, marble, league).</summary>
+        public IDictionary<string, Upgradable> Upgrades { get; private set; }
+
+        /// <summary>The goal (layer 11) the balls finish on.</summary>
+        public GameObject Goal { get; private set; }
+
+        public static RaceScene Build(string upgradesPath = null)
+        {
+            RaceScene scene = new RaceScene();
+            scene.Upgrades = UpgradeData.Load(upgradesPath);
+            scene.Prefabs = new GameObject("Prefabs");
+            scene.Prefabs.SetActive(false);
+            scene.Root = new GameObject("RaceScene");
+            scene.Root.SetActive(false);
+            scene.Make();
+            scene.FillAll();
+            scene.ValidateAll();
+            scene.Root.SetActive(true);
+            return scene;
+        }
+
+        // ---- Lookups ----
+
+        public T Get<T>() where T : Component
+        {
+            return (T)SceneFiller.SceneComponents(Root, typeof(T)).FirstOrDefault();
+        }
+
+        public IEnumerable<T> GetAll<T>() where T : Component
+        {
+            return SceneFiller.SceneComponents(Root, typeof(T)).Cast<T>();
+        }
+
+        /// <summary>The first scene component whose type's name (or full name) is typeName.</summary>
+        public Component Get(string typeName)
+        {
+            return SceneFiller.SceneComponents(Root, typeof(Component)).FirstOrDefault(c =>
+                string.Equals(c.GetType().Name, typeName, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(c.GetType().FullName, typeName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The scene object of that name, an active one first.</summary>
+        public GameObject Find(string name)
+        {
+            List<GameObject> all = SceneFiller.Walk(Root).Where(g => g.name == name).ToList();
+            return all.FirstOrDefault(g => g.activeInHierarchy) ?? all.FirstOrDefault();
+        }
+
+        // ---- Building ----
+
+        GameObject Add(string name, Transform parent = null)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent != null ? parent : Root.transform, false);
+            return go;
+        }
+
+        static T On<T>(GameObject go) where T : Component
+        {
+            return go.AddComponent<T>();
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            SceneFiller.Set(target, field, value);
+        }
+
+        void Make()
+        {
+            LeagueUpgradable league = (LeagueUpgradable)Upgrades["league"];
+            Upgradable marble = Upgrades["marble"];
+
+            On<GameController>(Add("GameController"));
+
+            GameObject cameraGo = Add("Main Camera");
+            On<Camera>(cameraGo);
+            On<ProCamera2D>(cameraGo);
+
+            GameObject canvas = Add("Canvas");
+            UiController ui = On<UiController>(canvas);
+            On<CoinsController>(Add("CoinsController"));
+            On<SpellBehaviour>(Add("SpellBehaviour"));
+
+            // Players: the first is the player's ball; one PlayerController per marble the marble
+            // upgrade can reach.
+            int nbPlayers = Math.Max(1, (int)marble._levels.Max(l => l.Value));
+            GameObject players = Add("Players");
+            GameObject spells = Add("Spells");
+            List<PlayerController> controllers = new List<PlayerController>();
+            List<Ball> playerBalls = new List<Ball>();
+            for (int i = 0; i < nbPlayers; i++)
+            {
+                string suffix = i == 0 ? "" : (i + 1).ToString();
+                GameObject p = MakeBall("Player" + suffix, players.transform, true);
+                PlayerController pc = On<PlayerController>(p);
+                Rigidbody2D rb = p.GetComponent<Rigidbody2D>();
+
+                GameObject wave = Add("Wave" + suffix, spells.transform);
+                WaveTrigger waveTrigger = On<WaveTrigger>(wave);
+                Set(waveTrigger, "_playerRigidbody2D", rb);
+                BoxCollider2D waveCollider = On<BoxCollider2D>(wave);
+                waveCollider.isTrigger = true;
+                GameObject waveOnPlayer = Add("WaveOnPlayer" + suffix, p.transform);
+                GameObject blob = Add("Blob" + suffix, spells.transform);
+                On<CircleCollider2D>(blob).isTrigger = true;
+                On<BlobTrigger>(blob);
+                GameObject star = Add("Star" + suffix, p.transform);
+                On<CircleCollider2D>(star).isTrigger = true;
+                StarTrigger starTrigger = On<StarTrigger>(star);
+                Set(starTrigger, "_playerTransform", p.transform);
+                Set(starTrigger, "_playerRigidbody2D", rb);
+                foreach (GameObject spell in new[] { wave, waveOnPlayer, blob, star }) spell.SetActive(false);
+
+                Set(pc, "_waveGameObject", wave);
+                Set(pc, "_waveOnPlayerGameObject", waveOnPlayer);
+                Set(pc, "_blobGameObject", blob);
+                Set(pc, "_starGameObject", star);
+                Set(pc, "_waveCollider2D", waveCollider);
+                Set(pc, "_starAcceleration", 10f);
+                GameObject marker = Add("Marker" + suffix, p.transform);
+                marker.SetActive(false);
+                Set(pc, "_marqueurTransform", marker.transform);
+                controllers.Add(pc);
+                playerBalls.Add(p.GetComponent<Ball>());
+            }
+            Set(playerBalls[0], "_name", "YOU");
+
+            // The other racers: as many as the league's largest field.
+            GameObject ballsGo = Add("BallsController");
+            BallsController balls = On<BallsController>(ballsGo);
+            int nbBalls = league.NbMarbles.Count > 0 ? league.NbMarbles.Max() : 0;
+            for (int i = 0; i < nbBalls; i++)
+            {
+                MakeBall("Ball" + (i + 1), ballsGo.transform, false);
+            }
+            balls.PlayerBall = playerBalls[0];
+            balls.OtherPlayers = playerBalls.Skip(1).ToArray();
+            Set(balls, "_playerControllers", controllers.ToArray());
+
+            // Start grid: rows of five, each row a little lower, read by BallsController.OnValidate.
+            GameObject spawnPositions = Add("SpawnPositions");
+            spawnPositions.tag = "SpawnPositions";
+            int nbPositions = nbBalls + nbPlayers + 2;
+            for (int i = 0; i < nbPositions; i++)
+            {
+                GameObject sp = Add("SpawnPosition" + (i + 1), spawnPositions.transform);
+                sp.transform.position = new Vector3((i % 5 - 2) * 1.2f, -(i / 5) * 0.8f - (i % 2) * 0.2f, 0);
+            }
+
+            // Start door and its push zones.
+            GameObject start = Add("Start");
+            StartBehaviour startBehaviour = On<StartBehaviour>(start);
+            GameObject door = Add("StartDoor", start.transform);
+            Set(startBehaviour, "_startDoorAnimator", On<Animator>(door));
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject zone = Add("PushZone" + (i + 1), start.transform);
+                On<BoxCollider2D>(zone).isTrigger = true;
+                On<AreaEffector2D>(zone);
+            }
+
+            // Level: patterns from the spawner, the finish section after the last one.
+            GameObject initSpawn = Add("InitSpawn");
+            initSpawn.transform.position = new Vector3(0, -5, 0);
+            GameObject finish = Add("Finish");
+            finish.transform.position = new Vector3(0, -5, 0);
+            Goal = Add("Goal", finish.transform);
+            Goal.layer = GoalLayer;
+            On<BoxCollider2D>(Goal).isTrigger = true;
+            On<WinController>(Goal);
+            Set(ui, "_finishTransform", finish.transform);
+
+            GameObject spawnerGo = Add("Spawner");
+            Spawner spawner = On<Spawner>(spawnerGo);
+            Set(spawner, "_endGamePatternTransf", finish.transform);
+            Set(spawner, "_initSpawnTransf", initSpawn.transform);
+            MakePatterns(spawnerGo);
+
+            // End screen: its animation events go to AnimatorEvents.
+            GameObject endGame = Add("EndGame", canvas.transform);
+            Set(ui, "_endgGameAnimator", On<Animator>(endGame));
+            On<AnimatorEvents>(endGame);
+
+            On<ColorController>(Add("ColorController"));
+
+            // Ads, with the GDPR popup prefab and the no-ads bundles.
+            CustomAdsManager ads = On<CustomAdsManager>(Add("AdsManager"));
+            GameObject popup = new GameObject("GDPRPopup");
+            popup.transform.SetParent(Prefabs.transform, false);
+            On<GDPRPopup>(popup);
+            Set(ads, "_popup", popup.GetComponent<GDPRPopup>());
+            Set(ads, "_rgpdCanvas", canvas.transform);
+            ads._noAdsBundles = new List<string> { "com.marbletrax.vip.weekly", "com.marbletrax.vip.monthly" };
+
+            GameObject price = Add("VipPrice", canvas.transform);
+            On<Text>(price);
+            On<InAppPurchasePriceTextSetter>(price).inAppBundle = ads._noAdsBundles[0];
+
+            // Local notifications; launching from one calls LocalNotificationOpenEvent.OnAppOpen.
+            GameObject notifications = Add("LocalNotifications");
+            LocalNotificationHandler handler = On<LocalNotificationHandler>(notifications);
+            LocalNotificationOpenEvent openEvent = On<LocalNotificationOpenEvent>(notifications);
+            handler.OnAppLaunchedFromNotification = new NotificationCallBackEvent();
+            handler.OnAppLaunchedFromNotification.AddListener(openEvent.OnAppOpen);
+            handler.notifs = new List<Notif>
+            {
+                new Notif(1, AlreNor.Services.MetaGame.LocalNotification.LOCALNOTIFICATION_UNIT.Days, "Your marbles are waiting for the next race!", "day1"),
+                new Notif(3, AlreNor.Services.MetaGame.LocalNotification.LOCALNOTIFICATION_UNIT.Days, "Come back and win the league!", "day3"),
+            };
+
+            // Scene values of the controllers.
+            CoinsController coins = Get<CoinsController>();
+            GameObject[] cards = new GameObject[5];
+            for (int i = 0; i < cards.Length; i++)
+            {
+                cards[i] = Add("CarteKiwi" + i, canvas.transform);
+                cards[i].SetActive(false);
+            }
+            Set(coins, "_carteKiwis", cards);
+
+            ColorController colors = Get<ColorController>();
+            ColorSet[] sets = new ColorSet[Math.Max(1, league.LevelMax)];
+            for (int i = 0; i < sets.Length; i++)
+            {
+                float h = (float)i / sets.Length;
+                sets[i] = new ColorSet { ColorBackground = new Color(0.2f + 0.6f * h, 0.3f, 0.8f - 0.6f * h, 1f) };
+            }
+            Set(colors, "_colorSets", sets);
+            Set(colors, "_playerColors", new[] { Color.red, Color.yellow, Color.green, Color.blue, Color.white });
+            Set(colors, "_playerControllers", controllers.ToArray());
+        }
+
+        GameObject MakeBall(string name, Transform parent, bool isPlayer)
+        {
+            GameObject go = Add(name, parent);
+            Rigidbody2D rb = On<Rigidbody2D>(go);
+            // The balls wait behind the start door until they are spawned.
+            rb.isKinematic = true;
+            rb.gravityScale = 1.5f;
+            On<CircleCollider2D>(go);
+            On<SpriteRenderer>(go);
+            On<TrailRenderer>(go);
+            Ball ball = On<Ball>(go);
+            Set(ball, "_isPlayer", isPlayer);
+            Set(ball, "_name", name);
+            return go;
+        }
+
+        /// <summary>
+        /// Three pattern sections (each with its END marker and props) for the pattern spawner.
+        /// </summary>
+        void MakePatterns(GameObject spawnerGo)
+        {
+            GameObject patterns = Add("Patterns");
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject pattern = Add("Pattern" + (i + 1), patterns.transform);
+                On<SpawnerController>(pattern);
+                GameObject end = Add("END", pattern.transform);
+                end.tag = "END";
+                end.transform.localPosition = new Vector3(0, -20, 0);
+
+                GameObject rotating = Add("Rotating", pattern.transform);
+                rotating.transform.localPosition = new Vector3(-2, -5, 0);
+                On<Rigidbody2D>(rotating).isKinematic = true;
+                RotatingRigidBody rotatingBody = On<RotatingRigidBody>(rotating);
+                Set(rotatingBody, "_rotationSpeed", 90f);
+
+                GameObject mover = Add("Mover", pattern.transform);
+                mover.transform.localPosition = new Vector3(0, -10, 0);
+                On<Rigidbody2D>(mover).isKinematic = true;
+                MoveToPositionLoop loop = On<MoveToPositionLoop>(mover);
+                GameObject a = Add("PointA", pattern.transform);
+                a.transform.localPosition = new Vector3(-3, -10, 0);
+                GameObject b = Add("PointB", pattern.transform);
+                b.transform.localPosition = new Vector3(3, -10, 0);
+                Set(loop, "_transform1", a.transform);
+                Set(loop, "_transform2", b.transform);
+                Set(loop, "_moveSpeed", 2f);
+
+                GameObject physical = Add("Physical", pattern.transform);
+                physical.transform.localPosition = new Vector3(2, -14, 0);
+                On<Rigidbody2D>(physical);
+                On<PhysicalRigidBody>(physical);
+
+                GameObject speedZone = Add("SpeedZone", pattern.transform);
+                speedZone.transform.localPosition = new Vector3(0, -17, 0);
+                AreaEffector2D effector = On<AreaEffector2D>(speedZone);
+                effector.forceAngle = 270f;
+                SpeedZoneDynamic zone = On<SpeedZoneDynamic>(speedZone);
+                GameObject arrow = Add("Arrow", speedZone.transform);
+                On<SpriteRenderer>(arrow);
+                Set(zone, "_spriteTransform", arrow.transform);
+                Set(zone, "_areaEffector2D", effector);
+                Set(zone, "_validate", true);
+
+                GameObject flag = Add("Flag", pattern.transform);
+                flag.transform.localPosition = new Vector3(3, -2, 0);
+                On<Animator>(flag);
+                AnimationBehaviour anim = On<AnimationBehaviour>(flag);
+                Set(anim, "_random", true);
+
+                pattern.SetActive(false);
+            }
+            PatternSpawnerManager manager = On<PatternSpawnerManager>(Add("PatternSpawnerManager", spawnerGo.transform));
+            HostPatterns.Configure(manager, patterns.GetComponentsInChildren<SpawnerController>(true).ToList());
+        }
+
+        // ---- Fill and validate ----
+
+        void FillAll()
+        {
+            HashSet<Component> done = new HashSet<Component>();
+            // Filling can add behaviours (fresh children), so repeat until none is new.
+            while (true)
+            {
+                List<Component> todo = new List<Component>();
+                foreach (GameObject root in new[] { Root, Prefabs })
+                {
+                    todo.AddRange(SceneFiller.SceneComponents(root, typeof(MonoBehaviour))
+                        .Where(c => SceneFiller.IsSceneBehaviour(c.GetType()) && !done.Contains(c)));
+                }
+                if (todo.Count == 0) break;
+                foreach (Component c in todo)
+                {
+                    done.Add(c);
+                    SceneFiller.Fill(c, c.transform.IsChildOf(Prefabs.transform) ? c.transform.root.gameObject : Root, Upgrades);
+                }
+            }
+        }
+
+        void ValidateAll()
+        {
+            foreach (GameObject root in new[] { Root, Prefabs })
+            {
+                foreach (Component c in SceneFiller.SceneComponents(root, typeof(MonoBehaviour)).ToList())
+                {
+                    SceneFiller.CallMessage(c, "OnValidate");
+                }
+            }
+        }
+    }
+}

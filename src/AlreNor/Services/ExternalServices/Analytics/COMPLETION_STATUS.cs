@@ -1,0 +1,4 @@
+namespace AlreNor.Services.ExternalServices.Analytics
+{
+    public enum COMPLETION_STATUS { COMPLETE, FAIL }
+}

@@ -1,0 +1,147 @@
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: a component forwards to its
+// GameObject; a behaviour's enabled flag calls OnEnable/OnDisable; a MonoBehaviour runs coroutines.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject gameObjectField;
+
+        public GameObject gameObject
+        {
+            get { return gameObjectField; }
+        }
+
+        public Transform transform
+        {
+            get { return gameObjectField.transform; }
+        }
+
+        public override string name
+        {
+            get { return gameObjectField != null ? gameObjectField.name : base.name; }
+            set
+            {
+                if (gameObjectField != null) gameObjectField.name = value;
+                else base.name = value;
+            }
+        }
+
+        public string tag
+        {
+            get { return gameObjectField.tag; }
+            set { gameObjectField.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return gameObjectField.CompareTag(tag);
+        }
+
+        public T GetComponent<T>()
+        {
+            return gameObjectField.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return gameObjectField.GetComponent(type);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return gameObjectField.GetComponents<T>();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return gameObjectField.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return gameObjectField.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return gameObjectField.GetComponentInParent<T>();
+        }
+
+        public void SendMessage(string methodName, object value = null)
+        {
+            gameObjectField.SendMessage(methodName, value);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        [NonSerialized] internal bool enabledField = true;
+
+        public bool enabled
+        {
+            get { return enabledField; }
+            set
+            {
+                if (enabledField == value) return;
+                enabledField = value;
+                if (this is MonoBehaviour b && gameObjectField != null) Engine.Refresh(b);
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return enabledField && gameObjectField != null && gameObjectField.activeInHierarchy; }
+        }
+    }
+
+    /// <summary>
+    /// Its Unity messages (Awake, OnEnable, Start, Update, ...) are found by name, private ones and those
+    /// of base classes included, and called by the Engine frame loop.
+    /// </summary>
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal bool awoken;
+        [NonSerialized] internal bool started;
+        [NonSerialized] internal bool live;
+        [NonSerialized] internal bool dying;
+
+        /// <summary>Runs the routine to its first yield now; Unity refuses on an inactive object.</summary>
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!gameObject.activeInHierarchy || dying)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            var coroutine = new Coroutine(this, routine);
+            Engine.coroutines.Add(coroutine);
+            Engine.Step(coroutine);
+            return coroutine;
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null && ReferenceEquals(routine.owner, this)) Engine.Stop(routine);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine c in Engine.coroutines.ToArray())
+            {
+                if (ReferenceEquals(c.owner, this) && c.routine == routine) Engine.Stop(c);
+            }
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Engine.coroutines.ToArray())
+            {
+                if (ReferenceEquals(c.owner, this)) Engine.Stop(c);
+            }
+        }
+    }
+}
