@@ -20,6 +20,9 @@ namespace Host
     {
         public RaceScene Scene { get; private set; }
 
+        /// <summary>The game's server stand-in, when the run started one (its requests show in state).</summary>
+        public GameServerStandIn Server { get; set; }
+
         /// <summary>Set by the quit action.</summary>
         public bool Quit { get; private set; }
 
@@ -120,19 +123,27 @@ namespace Host
         {
             Component target = Scene.Get(typeName);
             if (target == null) throw new ArgumentException("no component " + typeName + " in the scene");
+            // One argument at most, as a persistent call; parameters with defaults may follow.
             MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                .Where(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1))
-                .OrderBy(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(string) ? 1 : 0)
-                .FirstOrDefault(m => arg == null || CanConvert(arg, m.GetParameters()[0].ParameterType));
-            if (method == null)
-            {
-                // A method whose parameters all have defaults is callable without an argument.
-                method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m =>
-                    m.Name == methodName && arg == null && m.GetParameters().All(p => p.IsOptional));
-            }
-            if (method == null) throw new ArgumentException("no public method " + methodName + (arg == null ? "()" : "(arg)") + " on " + typeName);
+                .Where(m => m.Name == methodName && Callable(m, arg))
+                .OrderBy(m => m.GetParameters().Length)
+                .ThenBy(m => m.GetParameters().Length > 0 && m.GetParameters()[0].ParameterType == typeof(string) ? 1 : 0)
+                .FirstOrDefault();
+            if (method == null) throw new ArgumentException("no public method " + methodName + (arg == null ? "()" : "(" + arg + ")") + " on " + target.GetType().Name);
             object[] args = method.GetParameters().Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
             return method.Invoke(target, args);
+        }
+
+        static bool Callable(MethodInfo m, string arg)
+        {
+            ParameterInfo[] ps = m.GetParameters();
+            int required = arg == null ? 0 : 1;
+            if (ps.Length < required) return false;
+            for (int i = required; i < ps.Length; i++)
+            {
+                if (!ps[i].IsOptional) return false;
+            }
+            return arg == null || CanConvert(arg, ps[0].ParameterType);
         }
 
         static bool CanConvert(string arg, Type type)
@@ -227,7 +238,7 @@ namespace Host
             {
                 while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
                 Console.WriteLine("[host] " + p[0] + " failed: " + e.GetType().Name + ": " + e.Message);
-                Console.WriteLine(e.StackTrace);
+                if (!(e is ArgumentException)) Console.WriteLine(e.StackTrace);
                 return false;
             }
         }
@@ -275,6 +286,7 @@ namespace Host
             PrintRecord("GameAnalytics events", GameAnalyticsSDK.GameAnalytics.Events);
             PrintRecord("Unity Analytics events", UnityEngine.Analytics.Analytics.Events);
             PrintRecord("Facebook events", Facebook.Unity.FB.LoggedEvents);
+            if (Server != null) PrintRecord("server requests", Server.Posted.Select(r => r.path + " " + r.body));
             PrintRecord("errors logged", Debug.Logs.Where(l => l.Contains("Error") || l.Contains("Exception")).ToList());
         }
 

@@ -28,15 +28,19 @@ namespace Host
             }
 
             PlayerPrefs.FilePath = Path.GetFullPath(prefs);
-            Application.productName = "Marble Trax";
+            UnityEngine.Application.productName = "Marble Trax";
 
             GameServerStandIn server = new GameServerStandIn();
             if (File.Exists(serverData)) server.LoadRoutes(serverData);
             WorkspaceSettings.ServerUrl = server.Start();
             Console.WriteLine("[host] prefs " + PlayerPrefs.FilePath + ", server " + WorkspaceSettings.ServerUrl);
 
+            // The store's catalogue for the no-ads bundles (localized prices).
+            UnityEngine.Purchasing.StoreStandIn.Prices[RaceScene.NoAdsBundles[0]] = "$2.99";
+            UnityEngine.Purchasing.StoreStandIn.Prices[RaceScene.NoAdsBundles[1]] = "$7.99";
+
             RaceScene scene = RaceScene.Build();
-            HostSession session = new HostSession(scene);
+            HostSession session = new HostSession(scene) { Server = server };
 
             int failures = 0;
             string line;

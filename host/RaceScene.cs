@@ -4,6 +4,7 @@ using System.Linq;
 using AlreNor.Services.ExternalServices.Ads;
 using Com.LuisPedroFonseca.ProCamera2D;
 using PatternSpawner;
+using PatternSpawner.Laws;
 using Shell.AlreNorSDK.Services.MetaGame.LocalNotifications;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,13 +13,18 @@ namespace Host
 {
     /// <summary>
     /// The race scene, built from the project's classes as the saved scene holds them. The objects
-    /// are made under an inactive root, their serialized fields filled (SceneFiller) and validated
-    /// (OnValidate, as the editor does), then the root is activated: Awake and OnEnable run as on
-    /// scene load, Start on the first frame.
+    /// are made under an inactive root and their serialized fields filled (SceneFiller); then the
+    /// root is activated, so Awake and OnEnable run with the fields set, as on scene load. OnValidate
+    /// then runs on every behaviour as the editor does on a loaded scene (its lookups of children
+    /// and tags only see active objects, so it needs the scene active; the fields it computes that
+    /// Awake reads are already filled). Start runs on the first frame.
     /// </summary>
     public class RaceScene
     {
         public const int GoalLayer = 11;
+
+        /// <summary>The no-ads subscriptions the ads manager offers (CustomAdsManager._noAdsBundles).</summary>
+        public static readonly string[] NoAdsBundles = { "com.marbletrax.vip.weekly", "com.marbletrax.vip.monthly" };
 
         /// <summary>The scene's objects.</summary>
         public GameObject Root { get; private set; }
@@ -42,8 +48,9 @@ namespace Host
             scene.Root.SetActive(false);
             scene.Make();
             scene.FillAll();
-            scene.ValidateAll();
+            scene.SceneValues();
             scene.Root.SetActive(true);
+            scene.ValidateAll();
             return scene;
         }
 
@@ -59,12 +66,24 @@ namespace Host
             return SceneFiller.SceneComponents(Root, typeof(T)).Cast<T>();
         }
 
-        /// <summary>The first scene component whose type's name (or full name) is typeName.</summary>
+        /// <summary>
+        /// The first scene component whose type (or, failing that, a base type) is named typeName
+        /// (short or full name).
+        /// </summary>
         public Component Get(string typeName)
         {
-            return SceneFiller.SceneComponents(Root, typeof(Component)).FirstOrDefault(c =>
-                string.Equals(c.GetType().Name, typeName, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(c.GetType().FullName, typeName, StringComparison.OrdinalIgnoreCase));
+            List<Component> all = SceneFiller.SceneComponents(Root, typeof(Component)).ToList();
+            for (int depth = 0; depth < 8; depth++)
+            {
+                foreach (Component c in all)
+                {
+                    Type t = c.GetType();
+                    for (int i = 0; i < depth && t != null; i++) t = t.BaseType;
+                    if (t != null && (string.Equals(t.Name, typeName, StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(t.FullName, typeName, StringComparison.OrdinalIgnoreCase))) return c;
+                }
+            }
+            return null;
         }
 
         /// <summary>The scene object of that name, an active one first.</summary>
@@ -195,7 +214,9 @@ namespace Host
             Goal = Add("Goal", finish.transform);
             Goal.layer = GoalLayer;
             On<BoxCollider2D>(Goal).isTrigger = true;
-            On<WinController>(Goal);
+            WinController win = On<WinController>(Goal);
+            Set(win, "_burstPrefab", Prefab("Burst"));
+            Set(win, "_playerBurstPrefab", Prefab("PlayerBurst"));
             Set(ui, "_finishTransform", finish.transform);
 
             GameObject spawnerGo = Add("Spawner");
@@ -218,7 +239,7 @@ namespace Host
             On<GDPRPopup>(popup);
             Set(ads, "_popup", popup.GetComponent<GDPRPopup>());
             Set(ads, "_rgpdCanvas", canvas.transform);
-            ads._noAdsBundles = new List<string> { "com.marbletrax.vip.weekly", "com.marbletrax.vip.monthly" };
+            ads._noAdsBundles = NoAdsBundles.ToList();
 
             GameObject price = Add("VipPrice", canvas.transform);
             On<Text>(price);
@@ -256,6 +277,44 @@ namespace Host
             Set(colors, "_colorSets", sets);
             Set(colors, "_playerColors", new[] { Color.red, Color.yellow, Color.green, Color.blue, Color.white });
             Set(colors, "_playerControllers", controllers.ToArray());
+        }
+
+        /// <summary>A prefab asset with a SpriteRenderer.</summary>
+        GameObject Prefab(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(Prefabs.transform, false);
+            On<SpriteRenderer>(go);
+            return go;
+        }
+
+        /// <summary>
+        /// Scene values set after the references: the popups that hold the first race, and the
+        /// panels that are closed when the scene opens.
+        /// </summary>
+        void SceneValues()
+        {
+            UiController ui = Get<UiController>();
+            CustomAdsManager ads = Get<CustomAdsManager>();
+            Set(Get<GameController>(), "_popUpGameObjects", new[]
+            {
+                (GameObject)SceneFiller.Get(ui, "_welcomeBackGameObject"),
+                (GameObject)SceneFiller.Get(ads, "_dailyrewardPopupGameObject"),
+            });
+
+            string[] closedUi =
+            {
+                "_vipPopupGameObject", "_welcomeBackGameObject", "_leagueChangeGameObject", "_transitionStageGameObject",
+                "_newSkillGameObject", "_buttonNextLeagueGameObject", "_leagueLvMAXGameObject", "_loadingDoubleWelcomeBack",
+                "_loadingDoubleRaceEarnings", "_loadingBonusMoney", "_loadingBonusCooldown",
+            };
+            foreach (string field in closedUi) ((GameObject)SceneFiller.Get(ui, field)).SetActive(false);
+            ((Transform)SceneFiller.Get(ui, "_tutoTransform")).gameObject.SetActive(false);
+            foreach (string field in new[] { "_loadingGameObject", "_adsTimeGameObject", "_dailyrewardPopupGameObject" })
+            {
+                ((GameObject)SceneFiller.Get(ads, field)).SetActive(false);
+            }
+            ((GameObject)SceneFiller.Get(Get<CoinsController>(), "_doubleEffectGameObject")).SetActive(false);
         }
 
         GameObject MakeBall(string name, Transform parent, bool isPlayer)
@@ -328,10 +387,33 @@ namespace Host
                 AnimationBehaviour anim = On<AnimationBehaviour>(flag);
                 Set(anim, "_random", true);
 
-                pattern.SetActive(false);
             }
             PatternSpawnerManager manager = On<PatternSpawnerManager>(Add("PatternSpawnerManager", spawnerGo.transform));
-            HostPatterns.Configure(manager, patterns.GetComponentsInChildren<SpawnerController>(true).ToList());
+            Set(spawnerGo.GetComponent<Spawner>(), "_patternSpawnerManager", manager);
+            manager.patternControllerPicker.Patterns = patterns.GetComponentsInChildren<PatternController>(true).ToList();
+            // Stage 0 runs the first two sections in order; later stages add random picks from the
+            // league's pool.
+            manager.levelLaw.LevelDefinitions = new List<LevelDefinition>
+            {
+                Level(0, 0, Fixed(0), Fixed(1)),
+                Level(1, 4, Fixed(0), Random(), Random()),
+                Level(5, 9999, Random(), Random(), Random(), Random()),
+            };
+        }
+
+        static LevelDefinition Level(int from, int to, params PatternSelection[] patterns)
+        {
+            return new LevelDefinition { FromStage = from, ToStage = to, Patterns = patterns.ToList() };
+        }
+
+        static PatternSelection Fixed(int index)
+        {
+            return new PatternSelection { IsRandom = false, Index = index };
+        }
+
+        static PatternSelection Random()
+        {
+            return new PatternSelection { IsRandom = true };
         }
 
         // ---- Fill and validate ----

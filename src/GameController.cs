@@ -73,7 +73,6 @@ public class GameController : MonoBehaviour
         }
         _ballsController.SpawnBalls();
         _spawner.Init();
-        _winController.NewRace();
 
         _started = true;
 
@@ -170,7 +169,8 @@ public class GameController : MonoBehaviour
         _raceRunning = false;
 
         int stage = GetCurrentStage();
-        OldGameEvents.EndGame(GAME_TYPE.STAGE, COMPLETION_STATUS.COMPLETE, gain, place == 1, null, stage);
+        // A race has no death item; the event still wants a string.
+        OldGameEvents.EndGame(GAME_TYPE.STAGE, COMPLETION_STATUS.COMPLETE, gain, place == 1, string.Empty, stage);
         _saveManager.CurrentStage = stage + 1;
 
         // Readies the next race: new patterns, closed door, players waiting, balls at the start.

@@ -50,7 +50,7 @@ public class WinController : MonoBehaviour
 
         while (count > 0)
         {
-            GameObject burst = Instantiate(prefab, target.position, Quaternion.identity);
+            GameObject burst = Instantiate(prefab, target.position, Quaternion.identity, transform);
             SpriteRenderer spriteRenderer = burst.GetComponent<SpriteRenderer>();
             if (spriteRenderer != null)
             {

@@ -1,6 +1,5 @@
 // Stand-in for Unity Analytics (UnityEngine.Analytics): sends nothing; records and prints each custom
 // event it receives while enabled.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,7 +30,7 @@ namespace UnityEngine.Analytics
             if (eventData != null && eventData.Count > 0)
                 line += " {" + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)) + "}";
             Events.Add(line);
-            Console.WriteLine("[UnityAnalytics] " + line);
+            Debug.Log("Unity Analytics: custom event " + line);
             return AnalyticsResult.Ok;
         }
     }

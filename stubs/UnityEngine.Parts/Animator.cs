@@ -11,9 +11,9 @@ namespace UnityEngine
         /// <summary>Stand-in record: every SetTrigger name since the last Rebind, in order.</summary>
         public List<string> Triggers { get; } = new List<string>();
         /// <summary>Stand-in record: the last Play call (state hash, layer, normalized time); null before one.</summary>
-        public int? PlayedStateHash;
-        public int PlayedLayer;
-        public float PlayedNormalizedTime;
+        [System.NonSerialized] public int? PlayedStateHash;
+        [System.NonSerialized] public int PlayedLayer;
+        [System.NonSerialized] public float PlayedNormalizedTime;
 
         private readonly Dictionary<string, int> _integers = new Dictionary<string, int>();
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's UnityEvent family (UnityEngine.Events): runtime listeners only,
 // called in the order they were added.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -14,7 +15,7 @@ namespace UnityEngine.Events
 
     public class UnityEvent : UnityEventBase
     {
-        private List<UnityAction> _calls;
+        [NonSerialized] private List<UnityAction> _calls;
 
         private List<UnityAction> Calls { get { return _calls ?? (_calls = new List<UnityAction>()); } }
 
@@ -31,7 +32,7 @@ namespace UnityEngine.Events
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        private List<UnityAction<T0>> _calls;
+        [NonSerialized] private List<UnityAction<T0>> _calls;
 
         private List<UnityAction<T0>> Calls { get { return _calls ?? (_calls = new List<UnityAction<T0>>()); } }
 

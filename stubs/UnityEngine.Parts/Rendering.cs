@@ -1,27 +1,17 @@
 // Stand-in for the Unity engine's cameras and renderers: they keep their fields; nothing is drawn.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private static readonly List<Camera> s_Cameras = new List<Camera>();
-
-        public Camera()
-        {
-            s_Cameras.Add(this);
-        }
-
         /// <summary>The first enabled camera tagged MainCamera, else the first enabled camera, else null.</summary>
         public static Camera main
         {
             get
             {
-                s_Cameras.RemoveAll(c => c == null);
                 Camera any = null;
-                foreach (var camera in s_Cameras)
+                foreach (Camera camera in Engine.ActiveComponents(typeof(Camera)))
                 {
-                    if (camera.gameObject == null || !camera.isActiveAndEnabled) continue;
+                    if (!camera.enabled) continue;
                     if (camera.CompareTag("MainCamera")) return camera;
                     if (any == null) any = camera;
                 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's 2D physics body (Rigidbody2D, ForceMode2D, Physics2D): no collision
 // engine; each physics step moves the live bodies by gravity, forces, drag and velocity, with mass 1.
-using System.Collections.Generic;
+using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -21,25 +22,22 @@ namespace UnityEngine
     /// </summary>
     public class Rigidbody2D : Component
     {
-        private static readonly List<Rigidbody2D> s_Bodies = new List<Rigidbody2D>();
-
-        public Vector2 velocity;
-        public float angularVelocity;
+        [NonSerialized] public Vector2 velocity;
+        [NonSerialized] public float angularVelocity;
         public float gravityScale = 1f;
         public float drag;
         public float angularDrag = 0.05f;
         public bool isKinematic;
 
-        private Vector2 _force;
-        private bool _hasMovePosition;
-        private Vector2 _movePosition;
-        private bool _hasMoveRotation;
-        private float _moveRotation;
+        [NonSerialized] private Vector2 _force;
+        [NonSerialized] private bool _hasMovePosition;
+        [NonSerialized] private Vector2 _movePosition;
+        [NonSerialized] private bool _hasMoveRotation;
+        [NonSerialized] private float _moveRotation;
 
         public Rigidbody2D()
         {
-            s_Bodies.Add(this);
-            // Both calls together keep one subscription, whether the hook is a field or an event.
+            // One subscription however many bodies are made.
             Engine.PhysicsStep -= StepAll;
             Engine.PhysicsStep += StepAll;
         }
@@ -80,14 +78,12 @@ namespace UnityEngine
             _moveRotation = angle;
         }
 
-        /// <summary>One physics step of every live body on an active object.</summary>
+        /// <summary>One physics step of every body on an active object (the engine's list skips destroyed ones).</summary>
         internal static void StepAll(float dt)
         {
-            s_Bodies.RemoveAll(b => b == null);
-            foreach (var body in s_Bodies.ToArray())
+            foreach (Component body in Engine.ActiveComponents(typeof(Rigidbody2D)).ToList())
             {
-                if (body == null || body.gameObject == null || !body.gameObject.activeInHierarchy) continue;
-                body.Step(dt);
+                if (body != null && body.gameObject.activeInHierarchy) ((Rigidbody2D)body).Step(dt);
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's VideoPlayer (UnityEngine.Video): decodes nothing; keeps its settings,
 // url, frame and target texture; Prepare makes it prepared at once.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Video
@@ -37,10 +38,10 @@ namespace UnityEngine.Video
         public VideoAspectRatio aspectRatio;
         public VideoAudioOutputMode audioOutputMode;
         public RenderTexture targetTexture;
-        public long frame;
+        [NonSerialized] public long frame;
 
-        public bool isPrepared { get; private set; }
-        public bool isPlaying { get; private set; }
+        [field: NonSerialized] public bool isPrepared { get; private set; }
+        [field: NonSerialized] public bool isPlaying { get; private set; }
 
         private readonly HashSet<ushort> _mutedTracks = new HashSet<ushort>();
 

@@ -21,10 +21,10 @@ namespace UnityEngine
 
         public override string name
         {
-            get { return gameObjectField != null ? gameObjectField.name : base.name; }
+            get { return !ReferenceEquals(gameObjectField, null) ? gameObjectField.name : base.name; }
             set
             {
-                if (gameObjectField != null) gameObjectField.name = value;
+                if (!ReferenceEquals(gameObjectField, null)) gameObjectField.name = value;
                 else base.name = value;
             }
         }
@@ -70,9 +70,24 @@ namespace UnityEngine
             return gameObjectField.GetComponentInParent<T>();
         }
 
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName)
+        {
+            gameObjectField.SendMessage(methodName);
+        }
+
+        public void SendMessage(string methodName, object value)
         {
             gameObjectField.SendMessage(methodName, value);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            gameObjectField.SendMessage(methodName, options);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            gameObjectField.SendMessage(methodName, value, options);
         }
     }
 

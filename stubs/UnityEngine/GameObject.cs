@@ -5,6 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
@@ -88,7 +94,7 @@ namespace UnityEngine
             component.gameObjectField = this;
             if (component is Transform t)
             {
-                if (_transform == null) components.Insert(0, t);
+                if (ReferenceEquals(_transform, null)) components.Insert(0, t);
                 else components[0] = t;
                 _transform = t;
             }
@@ -194,11 +200,27 @@ namespace UnityEngine
             return default(T);
         }
 
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
         /// <summary>Calls the named method on every MonoBehaviour of this active object, as Unity's
         /// SendMessage does; with a receiver required, a message nobody takes is logged as an error.</summary>
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            if (!Engine.Send(this, methodName, value)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            bool received = Engine.Send(this, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
     }
 }

@@ -30,6 +30,16 @@ namespace UnityEngine
             get { return parentField == null ? this : parentField.root; }
         }
 
+        /// <summary>True for the transform itself and for any transform below the given one.</summary>
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; t != null; t = t.parentField)
+            {
+                if (ReferenceEquals(t, parent)) return true;
+            }
+            return false;
+        }
+
         public int childCount
         {
             get { return children.Count; }

@@ -107,6 +107,11 @@ public class IronSourcePlacement
     {
         return rewardAmount;
     }
+
+    public override string ToString()
+    {
+        return "placement: " + placementName + ", reward: " + rewardName + " x" + rewardAmount;
+    }
 }
 
 public class IronSource

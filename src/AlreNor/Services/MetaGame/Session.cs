@@ -7,6 +7,8 @@ namespace AlreNor.Services.MetaGame
     {
         private static Session _instance;
 
+        private Session() { }
+
         public static Session Instance
         {
             get
