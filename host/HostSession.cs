@@ -47,7 +47,8 @@ namespace Host
 
         public void Advance(float seconds)
         {
-            int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FrameTime));
+            // As Engine.Advance: as many frames as it takes for that much time to pass.
+            int frames = (int)Math.Ceiling(seconds / Engine.FrameTime - 1e-4);
             for (int i = 0; i < frames; i++) Frame();
         }
 

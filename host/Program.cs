@@ -15,7 +15,9 @@ namespace Host
         public static int Main(string[] args)
         {
             string prefs = "playerprefs.json";
-            string serverData = Path.Combine(AppContext.BaseDirectory, "server-data.json");
+            // The race scene's start asks the server nothing; --server-data gives it answers
+            // (a JSON object mapping request path to answer) for runs that need them.
+            string serverData = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
@@ -28,10 +30,10 @@ namespace Host
             }
 
             PlayerPrefs.FilePath = Path.GetFullPath(prefs);
-            UnityEngine.Application.productName = "Marble Trax";
+            UnityEngine.Application.productName = "Marble Race";
 
             GameServerStandIn server = new GameServerStandIn();
-            if (File.Exists(serverData)) server.LoadRoutes(serverData);
+            if (serverData != null) server.LoadRoutes(serverData);
             WorkspaceSettings.ServerUrl = server.Start();
             Console.WriteLine("[host] prefs " + PlayerPrefs.FilePath + ", server " + WorkspaceSettings.ServerUrl);
 

@@ -24,7 +24,7 @@ namespace Host
         public const int GoalLayer = 11;
 
         /// <summary>The no-ads subscriptions the ads manager offers (CustomAdsManager._noAdsBundles).</summary>
-        public static readonly string[] NoAdsBundles = { "com.marbletrax.vip.weekly", "com.marbletrax.vip.monthly" };
+        public static readonly string[] NoAdsBundles = { "com.example.marblerace.vip.weekly", "com.example.marblerace.vip.monthly" };
 
         /// <summary>The scene's objects.</summary>
         public GameObject Root { get; private set; }
@@ -38,9 +38,17 @@ namespace Host
         /// <summary>The goal (layer 11) the balls finish on.</summary>
         public GameObject Goal { get; private set; }
 
+        string _upgradesPath;
+
+        /// <summary>
+        /// Builds and activates the scene; the first Engine.Tick runs Start (GameController loads
+        /// the save from PlayerPrefs, so set PlayerPrefs.FilePath first). upgradesPath: the
+        /// upgrade data file, default the shipped Data/upgrades.json.
+        /// </summary>
         public static RaceScene Build(string upgradesPath = null)
         {
             RaceScene scene = new RaceScene();
+            scene._upgradesPath = upgradesPath;
             scene.Upgrades = UpgradeData.Load(upgradesPath);
             scene.Prefabs = new GameObject("Prefabs");
             scene.Prefabs.SetActive(false);
@@ -117,7 +125,8 @@ namespace Host
             LeagueUpgradable league = (LeagueUpgradable)Upgrades["league"];
             Upgradable marble = Upgrades["marble"];
 
-            On<GameController>(Add("GameController"));
+            GameController game = On<GameController>(Add("GameController"));
+            if (_upgradesPath != null) Set(game, "_upgradesDataPath", _upgradesPath);
 
             GameObject cameraGo = Add("Main Camera");
             On<Camera>(cameraGo);
