@@ -57,7 +57,7 @@ public class DoubleStringify : MonoBehaviour
         // shows as 1.3M.
         if (lastDigits % 10 - 9 == 0)
         {
-            result = (double.Parse(integerPart + "." + decimalPart) + 0.01).ToString();
+            result = System.Math.Round(double.Parse(integerPart + "." + decimalPart) + 0.01, precision).ToString();
         }
         else if (decimalPart == "00")
         {
@@ -90,7 +90,7 @@ public class DoubleStringify : MonoBehaviour
     public static FormattedNumber GetFormattedNumber(double nb, int precision)
     {
         precision = Mathf.Min(precision, 3);
-        string integerPart = nb.ToString();
+        string integerPart = nb.ToString("F0");
         string decimalPart = string.Empty;
         int suffixIndex = 0;
         string suffix;

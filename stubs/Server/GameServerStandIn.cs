@@ -101,9 +101,9 @@ public class GameServerStandIn : IDisposable
             {
                 Answer(context);
             }
-            catch (Exception ex) when (ex is HttpListenerException || ex is IOException)
+            catch (Exception ex) when (ex is HttpListenerException || ex is IOException || ex is ObjectDisposedException)
             {
-                // The client went away; nothing to answer.
+                // The client went away, or Stop closed the listener meanwhile; nothing to answer.
             }
         }
     }

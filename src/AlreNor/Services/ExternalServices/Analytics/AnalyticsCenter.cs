@@ -203,7 +203,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
                 // A provider is skipped when its bit is not set in the mask.
                 if ((providersMask & provider.Key) == 0) { continue; }
 
-                provider.Value.SendEvent(key, parameters);
+                provider.Value.SendEvent(key, new Dictionary<string, object>(parameters));
             }
 
         }

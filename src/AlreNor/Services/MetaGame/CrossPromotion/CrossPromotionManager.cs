@@ -93,13 +93,13 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                         continue;
                     }
                     var promise = CrossPromotionController.GetPromotion(crossPromotionType, null, false);
+                    CachedPromises.Add(crossPromotionType, promise);
                     // A failed fetch is dropped from the cache so the next Init asks again instead
                     // of reusing the rejection.
                     promise.Catch(err =>
                     {
                         CachedPromises.Remove(crossPromotionType);
                     });
-                    CachedPromises.Add(crossPromotionType, promise);
                     lstPromises.Add(promise);
                 }
                 // All rejects if any one type fails, so no video players are built for the others
