@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using AlreNor.Services.ExternalServices.Ads;
+using AlreNor.Services.ExternalServices.Analytics;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.GamingCloud;
 using UnityEngine;
@@ -51,6 +52,7 @@ namespace Tests
             Engine.Reset();
             const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
             typeof(AdsCenter).GetField("_instance", all).SetValue(null, null);
+            typeof(AnalyticsCenter).GetField("_instance", all).SetValue(null, null);
             typeof(GameSession.VIP.SubscriptionManager).GetField("_instance", all).SetValue(null, null);
             typeof(IronSource).GetField("agent", all).SetValue(null, null);
             foreach (string field in new[] { "instance", "m_StoreController", "m_StoreExtensionProvider" })
