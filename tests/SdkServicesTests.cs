@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
@@ -132,16 +131,13 @@ namespace Tests
         [Fact]
         public void S16_RewardedLoader_FiresWhenRewardedLoads_UntilDestroyed()
         {
-            // AdsCenter is created once per process; start it afresh so this test's engine pumps the ad SDK.
-            typeof(AdsCenter).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             var loader = new GameObject("loader").AddComponent<RewardedLoaderBehaviour>();
-            loader.RewardedReady = new UnityEvent();
             int fired = 0;
             loader.RewardedReady.AddListener(() => fired++);
             AdsCenter.Init(0f, 0f, 1, false, "app", "user");
             AdsCenter.Instance.LoadRewarded();
             Engine.Advance(0.1f);
-            Assert.True(fired > 0);
+            Assert.Equal(1, fired);
             UnityEngine.Object.Destroy(loader.gameObject);
             Engine.Tick();
             fired = 0;

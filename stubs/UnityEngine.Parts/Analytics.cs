@@ -18,11 +18,6 @@ namespace UnityEngine.Analytics
         /// <summary>Stand-in record: "name {key=value, ...}" for each event received while enabled.</summary>
         public static readonly List<string> Events = new List<string>();
 
-        public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            return CustomEvent(customEventName, null);
-        }
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             if (!enabled) return AnalyticsResult.AnalyticsDisabled;

@@ -19,6 +19,5 @@ namespace UnityEngine.EventSystems
     {
         /// <summary>Screen position of the pointer.</summary>
         public Vector2 position;
-        public Camera pressEventCamera;
     }
 }

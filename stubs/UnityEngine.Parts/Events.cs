@@ -20,7 +20,6 @@ namespace UnityEngine.Events
         private List<UnityAction> Calls { get { return _calls ?? (_calls = new List<UnityAction>()); } }
 
         public void AddListener(UnityAction call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { Calls.Remove(call); }
         public void RemoveAllListeners() { Calls.Clear(); }
 
         public void Invoke()
@@ -37,8 +36,6 @@ namespace UnityEngine.Events
         private List<UnityAction<T0>> Calls { get { return _calls ?? (_calls = new List<UnityAction<T0>>()); } }
 
         public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's playable graph (UnityEngine.Playables): a graph of playables, each
-// with its inputs, weights, local time and, for a ScriptPlayable, its behaviour. Nothing runs by
+// with its inputs, local time and, for a ScriptPlayable, its behaviour. Nothing runs by
 // itself: the host sets the root playable's time and calls the behaviours' callbacks (OnGraphStart,
-// ProcessFrame, ...) as a director would.
+// ProcessFrame) as a director would.
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +12,6 @@ namespace UnityEngine.Playables
     {
         internal PlayableGraph Graph;
         internal readonly List<Playable> Inputs = new List<Playable>();
-        internal readonly List<float> Weights = new List<float>();
         internal bool HasOutput;
         internal double Time;
         internal PlayableBehaviour Behaviour;
@@ -23,7 +22,6 @@ namespace UnityEngine.Playables
             for (int i = 0; i < inputCount; i++)
             {
                 node.Inputs.Add(Playable.Null);
-                node.Weights.Add(0f);
             }
             graph.Nodes.Add(node);
             return node;
@@ -36,7 +34,6 @@ namespace UnityEngine.Playables
         private readonly Dictionary<PropertyName, Object> _values = new Dictionary<PropertyName, Object>();
 
         public void SetReferenceValue(PropertyName id, Object value) { _values[id] = value; }
-        public void ClearReferenceValue(PropertyName id) { _values.Remove(id); }
 
         public Object GetReferenceValue(PropertyName id, out bool idValid)
         {
@@ -78,11 +75,10 @@ namespace UnityEngine.Playables
             return Playable.Null;
         }
 
-        /// <summary>Makes source the destination's input at destinationInputPort (weight 1).</summary>
+        /// <summary>Makes source the destination's input at destinationInputPort.</summary>
         public bool Connect(Playable source, int sourceOutputPort, Playable destination, int destinationInputPort)
         {
             destination.Node.Inputs[destinationInputPort] = source;
-            destination.Node.Weights[destinationInputPort] = 1f;
             source.Node.HasOutput = true;
             return true;
         }
@@ -111,7 +107,6 @@ namespace UnityEngine.Playables
         public PlayableGraph GetGraph() { return Node.Graph; }
         public int GetInputCount() { return Node.Inputs.Count; }
         public Playable GetInput(int inputPort) { return Node.Inputs[inputPort]; }
-        public float GetInputWeight(int inputIndex) { return Node.Weights[inputIndex]; }
         public double GetTime() { return Node.Time; }
         public void SetTime(double value) { Node.Time = value; }
     }
@@ -119,10 +114,6 @@ namespace UnityEngine.Playables
     public abstract class PlayableBehaviour
     {
         public virtual void OnGraphStart(Playable playable) { }
-        public virtual void OnGraphStop(Playable playable) { }
-        public virtual void OnBehaviourPlay(Playable playable, FrameData info) { }
-        public virtual void OnBehaviourPause(Playable playable, FrameData info) { }
-        public virtual void PrepareFrame(Playable playable, FrameData info) { }
         public virtual void ProcessFrame(Playable playable, FrameData info, object playerData) { }
 
         internal PlayableBehaviour Copy()

@@ -57,22 +57,16 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class)]
     public class TrackColorAttribute : Attribute
     {
-        public Color color { get; }
-
         public TrackColorAttribute(float r, float g, float b)
         {
-            color = new Color(r, g, b);
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class TrackClipTypeAttribute : Attribute
     {
-        public readonly Type inspectedType;
-
         public TrackClipTypeAttribute(Type clipClass)
         {
-            inspectedType = clipClass;
         }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 
     public class RawImage : Graphic
     {
-        public Texture texture;
     }
 
     public class Text : Graphic
@@ -30,9 +29,7 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
         public bool interactable = true;
@@ -72,13 +69,10 @@ namespace UnityEngine.UI
     {
         public enum Constraint
         {
-            Flexible,
-            FixedColumnCount,
             FixedRowCount
         }
 
         public Vector2 cellSize = new Vector2(100f, 100f);
-        public Vector2 spacing;
         public Constraint constraint;
         public int constraintCount = 2;
     }

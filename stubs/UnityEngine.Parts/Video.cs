@@ -7,26 +7,17 @@ namespace UnityEngine.Video
 {
     public enum VideoSource
     {
-        VideoClip,
         Url
     }
 
     public enum VideoAspectRatio
     {
-        NoScaling,
-        FitVertically,
-        FitHorizontally,
-        FitInside,
-        FitOutside,
-        Stretch
+        FitVertically
     }
 
     public enum VideoAudioOutputMode
     {
-        None,
-        AudioSource,
-        Direct,
-        APIOnly
+        Direct
     }
 
     public class VideoPlayer : Behaviour
@@ -70,12 +61,6 @@ namespace UnityEngine.Video
         public void Pause()
         {
             isPlaying = false;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            isPrepared = false;
         }
     }
 }

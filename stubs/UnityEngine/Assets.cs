@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's image assets (Texture, Texture2D, RenderTexture, Sprite): they keep
 // their sizes; no pixels are decoded or drawn.
-using System;
-
 namespace UnityEngine
 {
     public class Texture : Object
@@ -35,30 +33,24 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public int depth;
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         private Sprite()
         {
         }
 
-        /// <summary>pivot is relative to the rect (0..1), as the caller gives it; the sprite keeps it in pixels.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+            return new Sprite { texture = texture };
         }
     }
 }

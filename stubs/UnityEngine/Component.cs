@@ -29,12 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return gameObjectField.tag; }
-            set { gameObjectField.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return gameObjectField.CompareTag(tag);
@@ -45,16 +39,6 @@ namespace UnityEngine
             return gameObjectField.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObjectField.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return gameObjectField.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return gameObjectField.GetComponentInChildren<T>(includeInactive);
@@ -63,31 +47,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return gameObjectField.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return gameObjectField.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            gameObjectField.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObjectField.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            gameObjectField.SendMessage(methodName, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            gameObjectField.SendMessage(methodName, value, options);
         }
     }
 
@@ -104,11 +63,6 @@ namespace UnityEngine
                 enabledField = value;
                 if (this is MonoBehaviour b && gameObjectField != null) Engine.Refresh(b);
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledField && gameObjectField != null && gameObjectField.activeInHierarchy; }
         }
     }
 
@@ -136,19 +90,6 @@ namespace UnityEngine
             Engine.coroutines.Add(coroutine);
             Engine.Step(coroutine);
             return coroutine;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.owner, this)) Engine.Stop(routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.coroutines.ToArray())
-            {
-                if (ReferenceEquals(c.owner, this) && c.routine == routine) Engine.Stop(c);
-            }
         }
 
         public void StopAllCoroutines()

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's coroutine types: what a coroutine may yield (WaitForSeconds on game
-// time, WaitForSecondsRealtime on unscaled time, WaitForEndOfFrame, WaitUntil/WaitWhile, a Coroutine)
-// and the Coroutine handle the Engine frame loop resumes.
+// time, WaitForEndOfFrame, WaitUntil, a Coroutine) and the Coroutine handle the Engine frame loop resumes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,16 +18,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds)
         {
             this.seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
         }
     }
 
@@ -71,26 +60,10 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return _predicate(); }
-        }
-    }
-
     /// <summary>A running routine: nested IEnumerators it yields run on its stack; it waits on what the top yielded.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal int yieldFrame;
@@ -101,7 +74,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
     }

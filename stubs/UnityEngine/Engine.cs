@@ -373,7 +373,6 @@ namespace UnityEngine
                 c.yieldFrame = Time.frameCount;
                 c.yieldStamp = ++s_YieldStamp;
                 if (yielded is WaitForSeconds seconds) c.resumeAt = Time.timeAsDouble + seconds.seconds;
-                else if (yielded is WaitForSecondsRealtime realtime) c.resumeAt = Time.unscaledTimeAsDouble + realtime.waitTime;
                 return;
             }
         }
@@ -418,7 +417,6 @@ namespace UnityEngine
             if (waitingFor is WaitForEndOfFrame) return endOfFrame && c.yieldStamp <= phaseStart;
             if (endOfFrame || c.yieldFrame >= Time.frameCount) return false;
             if (waitingFor is WaitForSeconds) return Time.timeAsDouble >= c.resumeAt;
-            if (waitingFor is WaitForSecondsRealtime) return Time.unscaledTimeAsDouble >= c.resumeAt;
             if (waitingFor is AsyncOperation operation) return operation.isDone;
             return true;
         }

@@ -14,8 +14,6 @@ namespace UnityEngine
         }
 
         public static implicit operator PropertyName(string name) { return new PropertyName(name); }
-        public static bool operator ==(PropertyName a, PropertyName b) { return a.Equals(b); }
-        public static bool operator !=(PropertyName a, PropertyName b) { return !a.Equals(b); }
 
         public bool Equals(PropertyName other) { return string.Equals(_name ?? "", other._name ?? ""); }
         public override bool Equals(object other) { return other is PropertyName p && Equals(p); }
@@ -27,7 +25,6 @@ namespace UnityEngine
     {
         void SetReferenceValue(PropertyName id, Object value);
         Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
     }
 
     [Serializable]

@@ -2,6 +2,7 @@
 // Transform; activation follows the parents and calls the behaviours' Awake/OnEnable/OnDisable.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -44,11 +45,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return _transform; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -125,12 +121,18 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
-                }
+                if (require.m_Type0 != null && GetComponent(require.m_Type0) == null) AddComponent(require.m_Type0);
             }
             var component = (Component)Engine.CreateRaw(componentType);
+            // As Unity's serializer does, a new component's serialized events exist, empty.
+            foreach (FieldInfo f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(component) == null
+                    && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                {
+                    f.SetValue(component, Activator.CreateInstance(f.FieldType));
+                }
+            }
             Attach(component);
             if (component is MonoBehaviour b) Engine.Refresh(b);
             return component;
@@ -185,29 +187,6 @@ namespace UnityEngine
             {
                 CollectInChildren(child.gameObject, includeInactive, found);
             }
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.components)
-                {
-                    if (c is T found) return found;
-                }
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, SendMessageOptions options)

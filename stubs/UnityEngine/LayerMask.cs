@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's LayerMask: a bit mask over the 32 layers, named by a table (a
+// Stand-in for the Unity engine's LayerMask: layer indices and bit masks from layer names, by a table (a
 // stand-in setting holding the project's layer names; Unity's built-in ones by default).
 namespace UnityEngine
 {
@@ -11,14 +11,6 @@ namespace UnityEngine
             null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
             null, null, null, null, null, null, null, null
         };
-
-        private int _mask;
-
-        public int value
-        {
-            get { return _mask; }
-            set { _mask = value; }
-        }
 
         public static int NameToLayer(string layerName)
         {
@@ -36,8 +28,5 @@ namespace UnityEngine
             }
             return mask;
         }
-
-        public static implicit operator int(LayerMask mask) { return mask._mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { _mask = intVal }; }
     }
 }

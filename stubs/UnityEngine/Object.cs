@@ -66,12 +66,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj == null) return;
-            Engine.DestroyNow(obj);
-        }
-
         /// <summary>The stand-in's scene loading unloads nothing, so every object already lives on.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
@@ -88,31 +82,9 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var found = new List<T>();
-            foreach (Component c in Engine.ActiveComponents(typeof(T))) found.Add((T)(Object)c);
-            return found.ToArray();
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate((Object)original);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Instantiate((Object)original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
+            return (T)Instantiate((Object)original, parent);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
@@ -120,30 +92,9 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, position, rotation, parent);
         }
 
-        public static Object Instantiate(Object original)
+        public static Object Instantiate(Object original, Transform parent)
         {
-            if (!(original is GameObject) && !(original is Component)) return Clone(original, null);
-            Transform source = GameObjectOf(original).transform;
-            return Clone(original, t =>
-            {
-                t.SetParent(null, false);
-                t.position = source.position;
-                t.rotation = source.rotation;
-            });
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace = false)
-        {
-            Transform source = original is GameObject || original is Component ? GameObjectOf(original).transform : null;
-            return Clone(original, t =>
-            {
-                t.SetParent(parent, false);
-                if (instantiateInWorldSpace)
-                {
-                    t.position = source.position;
-                    t.rotation = source.rotation;
-                }
-            });
+            return Clone(original, t => t.SetParent(parent, false));
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent = null)

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's PlayerPrefs: string, int and float values kept in one JSON file whose
-// path is a stand-in setting; read on first use, written on Save and on every change.
+// Stand-in for the Unity engine's PlayerPrefs: string values kept in one JSON file whose path is a
+// stand-in setting; read on first use, written on Save and on every change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static readonly object s_Lock = new object();
-        private static Dictionary<string, object> s_Values;
+        private static Dictionary<string, string> s_Values;
         private static string s_FilePath = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
 
         /// <summary>Stand-in setting: the file that holds the values. Setting it forgets the ones in memory.</summary>
@@ -34,12 +34,20 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { lock (s_Lock) return Values.ContainsKey(key); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-        public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
+
+        public static string GetString(string key, string defaultValue = "")
+        {
+            lock (s_Lock) return Values.TryGetValue(key, out string value) ? value : defaultValue;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            lock (s_Lock)
+            {
+                Values[key] = value ?? "";
+                Write();
+            }
+        }
 
         public static void DeleteKey(string key)
         {
@@ -50,53 +58,25 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                Values.Clear();
-                Write();
-            }
-        }
-
         public static void Save()
         {
             lock (s_Lock) Write();
         }
 
-        /// <summary>A value stored with another type reads as the default, as in Unity.</summary>
-        private static T Get<T>(string key, T defaultValue)
-        {
-            lock (s_Lock) return Values.TryGetValue(key, out object value) && value is T typed ? typed : defaultValue;
-        }
-
-        private static void Set(string key, object value)
-        {
-            lock (s_Lock)
-            {
-                Values[key] = value;
-                Write();
-            }
-        }
-
         private sealed class FileContent
         {
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
         }
 
-        private static Dictionary<string, object> Values
+        private static Dictionary<string, string> Values
         {
             get
             {
                 if (s_Values != null) return s_Values;
-                s_Values = new Dictionary<string, object>();
+                s_Values = new Dictionary<string, string>();
                 if (!File.Exists(s_FilePath)) return s_Values;
                 FileContent content = JsonSerializer.Deserialize<FileContent>(File.ReadAllText(s_FilePath)) ?? new FileContent();
                 foreach (var pair in content.strings) s_Values[pair.Key] = pair.Value;
-                foreach (var pair in content.ints) s_Values[pair.Key] = pair.Value;
-                foreach (var pair in content.floats) s_Values[pair.Key] = pair.Value;
                 return s_Values;
             }
         }
@@ -104,12 +84,7 @@ namespace UnityEngine
         private static void Write()
         {
             var content = new FileContent();
-            foreach (var pair in Values)
-            {
-                if (pair.Value is string s) content.strings[pair.Key] = s;
-                else if (pair.Value is int i) content.ints[pair.Key] = i;
-                else content.floats[pair.Key] = (float)pair.Value;
-            }
+            foreach (var pair in Values) content.strings[pair.Key] = pair.Value;
             string directory = Path.GetDirectoryName(Path.GetFullPath(s_FilePath));
             Directory.CreateDirectory(directory);
             File.WriteAllText(s_FilePath, JsonSerializer.Serialize(content, new JsonSerializerOptions { WriteIndented = true }));

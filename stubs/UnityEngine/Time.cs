@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Time: simulated clocks that the Engine frame loop advances (game time
-// scaled by timeScale; unscaled and "real" time by the frame's real length).
+// scaled by timeScale; unscaled time by the frame's real length).
 namespace UnityEngine
 {
     public static class Time
@@ -15,22 +15,17 @@ namespace UnityEngine
             get { return inFixedStep ? fixedDeltaTime : s_DeltaTime; }
         }
 
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
-        public static float time { get { return (float)s_Time; } }
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }
-        public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
 
         internal static double timeAsDouble { get { return s_Time; } }
-        internal static double unscaledTimeAsDouble { get { return s_UnscaledTime; } }
 
         internal static void BeginFrame(float realSeconds)
         {
             frameCount++;
-            unscaledDeltaTime = realSeconds;
             s_DeltaTime = realSeconds * timeScale;
             s_UnscaledTime += realSeconds;
             s_Time += s_DeltaTime;
@@ -41,7 +36,6 @@ namespace UnityEngine
             s_Time = 0.0;
             s_UnscaledTime = 0.0;
             s_DeltaTime = 0f;
-            unscaledDeltaTime = 0f;
             frameCount = 0;
             inFixedStep = false;
             fixedDeltaTime = 0.02f;

@@ -61,22 +61,10 @@ namespace UnityEngine
             set { _localPosition = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return _localRotation; }
-            set { _localRotation = value; }
-        }
-
         public Vector3 localScale
         {
             get { return _localScale; }
             set { _localScale = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 position
@@ -105,16 +93,6 @@ namespace UnityEngine
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
         }
 
         public Vector3 TransformPoint(Vector3 point)
@@ -334,11 +312,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Vector2 position
-        {
-            get { return new Vector2(x, y); }
-        }
-
         public Vector2 size
         {
             get { return new Vector2(width, height); }
@@ -347,11 +320,6 @@ namespace UnityEngine
         public Vector2 min
         {
             get { return new Vector2(x, y); }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(x + width, y + height); }
         }
 
         public override string ToString()

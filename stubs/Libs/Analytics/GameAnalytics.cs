@@ -8,7 +8,6 @@ namespace GameAnalyticsSDK
 {
     public enum GAProgressionStatus
     {
-        Undefined,
         Start,
         Complete,
         Fail
@@ -16,7 +15,6 @@ namespace GameAnalyticsSDK
 
     public enum GAResourceFlowType
     {
-        Undefined,
         Source,
         Sink
     }

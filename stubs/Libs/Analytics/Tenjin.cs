@@ -14,7 +14,7 @@ public static class Tenjin
         BaseTenjin instance;
         if (!instances.TryGetValue(apiKey, out instance))
         {
-            instance = new BaseTenjin(apiKey);
+            instance = new BaseTenjin();
             instances[apiKey] = instance;
         }
         return instance;
@@ -25,13 +25,6 @@ public class BaseTenjin
 {
     /// <summary>Stand-in record: "optIn:..", "connect", "event:..", "transaction:.." in order.</summary>
     public static readonly List<string> Events = new List<string>();
-
-    public BaseTenjin(string apiKey)
-    {
-        ApiKey = apiKey;
-    }
-
-    public string ApiKey { get; private set; }
 
     public void OptInParams(List<string> parameters)
     {

@@ -3,7 +3,6 @@
 // succeeds only for FB.StandInUser (a user id a run gives; null -> the login is cancelled); API
 // answers, for a logged-in user, with the raw JSON FB.StandInGraph holds for the query (query ->
 // JSON, matched with or without a leading '/'), else a result with Error set.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -21,9 +20,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
@@ -45,14 +42,12 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        public AccessToken(string tokenString, string userId)
+        public AccessToken(string tokenString)
         {
             TokenString = tokenString;
-            UserId = userId;
         }
 
         public string TokenString { get; private set; }
-        public string UserId { get; private set; }
     }
 
     internal class StandInResult : IGraphResult, ILoginResult
@@ -127,7 +122,7 @@ namespace Facebook.Unity
             }
             else
             {
-                token = new AccessToken("stand-in-token-" + StandInUser, StandInUser);
+                token = new AccessToken("stand-in-token-" + StandInUser);
                 string raw = JsonSerializer.Serialize(new Dictionary<string, string>
                 {
                     { "user_id", StandInUser },

@@ -35,7 +35,6 @@ public static class IronSourceAdUnits
 
 public enum IronSourceBannerPosition
 {
-    TOP,
     BOTTOM
 }
 
@@ -64,16 +63,6 @@ public class IronSourceError
         description = errorDescription;
     }
 
-    public int getCode()
-    {
-        return code;
-    }
-
-    public string getDescription()
-    {
-        return description;
-    }
-
     public override string ToString()
     {
         return "code: " + code + ", description: " + description;
@@ -91,21 +80,6 @@ public class IronSourcePlacement
         this.placementName = placementName;
         this.rewardName = rewardName;
         this.rewardAmount = rewardAmount;
-    }
-
-    public string getPlacementName()
-    {
-        return placementName;
-    }
-
-    public string getRewardName()
-    {
-        return rewardName;
-    }
-
-    public int getRewardAmount()
-    {
-        return rewardAmount;
     }
 
     public override string ToString()

@@ -27,34 +27,22 @@ namespace UnityEngine.Purchasing
 
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
         Subscription
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public interface IStoreListener
@@ -69,7 +57,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IExtensionProvider
@@ -146,7 +133,6 @@ namespace UnityEngine.Purchasing
         public ProductMetadata metadata { get; internal set; }
         public bool availableToPurchase { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
         public string transactionID { get; internal set; }
     }
 
@@ -280,20 +266,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get; private set; }
-
-        public void InitiatePurchase(string productId)
-        {
-            Product product = products.WithID(productId);
-            if (product == null)
-            {
-                Debug.Log("Store: purchase of unknown product " + productId);
-                ProductDefinition unknown = new ProductDefinition { id = productId, storeSpecificId = productId };
-                listener.OnPurchaseFailed(new Product { definition = unknown, metadata = new ProductMetadata() },
-                                          PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
-            InitiatePurchase(product);
-        }
 
         public void InitiatePurchase(Product product)
         {

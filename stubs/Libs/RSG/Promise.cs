@@ -5,10 +5,10 @@
 //   promise has already settled. Resolve/Reject on a settled promise throws.
 // - An exception thrown by a Then/Catch callback rejects the promise that call returned.
 // - Catch(Action<Exception>) handles the rejection and resolves its promise (with default(T)).
-// - Unhandled rejections are reported (Debug.LogError and the static Promise.UnhandledException):
-//   * Done() without a rejection handler ends a chain: a rejection reaching it is reported at once;
+// - Unhandled rejections are reported (Debug.LogError):
+//   * Done() ends a chain: a rejection reaching it is reported at once;
 //   * a promise rejected while no Then/Catch/Done is attached to it is reported at the end of that
-//     frame (or at the next Promise.ReportUnhandledRejections() call) if still nothing is attached.
+//     frame if still nothing is attached.
 //     Callers that reject a promise before returning it (the store answering synchronously) attach
 //     their handlers in the same frame and are not reported.
 using System;
@@ -24,23 +24,11 @@ namespace RSG
         Resolved
     }
 
-    public class ExceptionEventArgs : EventArgs
-    {
-        public ExceptionEventArgs(Exception exception)
-        {
-            Exception = exception;
-        }
-
-        public Exception Exception { get; private set; }
-    }
-
     public interface IPromise
     {
         IPromise Then(Action onResolved);
-        IPromise Then(Func<IPromise> onResolved);
         IPromise<R> Then<R>(Func<IPromise<R>> onResolved);
         IPromise Catch(Action<Exception> onRejected);
-        void Done(Action onResolved);
         void Done();
     }
 
@@ -52,8 +40,6 @@ namespace RSG
         IPromise<R> Then<R>(Func<T, IPromise<R>> onResolved);
         IPromise<T> Catch(Action<Exception> onRejected);
         IPromise<T> Catch(Func<Exception, IPromise<T>> onRejected);
-        void Done(Action<T> onResolved);
-        void Done();
     }
 
     /// <summary>
@@ -64,17 +50,11 @@ namespace RSG
         private static readonly List<PromiseCore> unhandled = new List<PromiseCore>();
         private static UnhandledRejectionReporter reporter;
 
-        private readonly object sender;
         private List<Action> waiting = new List<Action>();
         private bool handled;
 
         public PromiseState State;
         public Exception Error;
-
-        public PromiseCore(object sender)
-        {
-            this.sender = sender;
-        }
 
         /// <summary>Runs the callback once the promise has settled (now if it has).</summary>
         public void Subscribe(Action onSettled)
@@ -127,10 +107,9 @@ namespace RSG
             }
         }
 
-        public static void Report(object sender, Exception error)
+        public static void Report(Exception error)
         {
             Debug.LogError("Unhandled promise rejection: " + error.GetType().Name + ": " + error.Message);
-            Promise.RaiseUnhandled(sender, error);
         }
 
         public static void ReportUnhandled()
@@ -143,7 +122,7 @@ namespace RSG
             }
             foreach (PromiseCore core in found)
             {
-                Report(core.sender, core.Error);
+                Report(core.Error);
             }
         }
 
@@ -184,17 +163,7 @@ namespace RSG
 
     public class Promise : IPromise
     {
-        private readonly PromiseCore core;
-
-        /// <summary>Raised for each unhandled rejection (see the file header for when).</summary>
-        public static event EventHandler<ExceptionEventArgs> UnhandledException;
-
-        public Promise()
-        {
-            core = new PromiseCore(this);
-        }
-
-        public PromiseState CurState { get { return core.State; } }
+        private readonly PromiseCore core = new PromiseCore();
 
         public void Resolve()
         {
@@ -220,47 +189,6 @@ namespace RSG
             return promise;
         }
 
-        /// <summary>Resolves when every promise has resolved; rejects with the first rejection.</summary>
-        public static IPromise All(IEnumerable<IPromise> promises)
-        {
-            List<IPromise> list = new List<IPromise>(promises);
-            Promise result = new Promise();
-            int remaining = list.Count;
-            if (remaining == 0)
-            {
-                result.Resolve();
-            }
-            foreach (IPromise promise in list)
-            {
-                promise.Then(() =>
-                {
-                    remaining--;
-                    if (remaining == 0 && result.CurState == PromiseState.Pending)
-                    {
-                        result.Resolve();
-                    }
-                }).Catch(ex =>
-                {
-                    if (result.CurState == PromiseState.Pending)
-                    {
-                        result.Reject(ex);
-                    }
-                });
-            }
-            return result;
-        }
-
-        /// <summary>Reports now the rejections still without a handler (also done each frame end).</summary>
-        public static void ReportUnhandledRejections()
-        {
-            PromiseCore.ReportUnhandled();
-        }
-
-        internal static void RaiseUnhandled(object sender, Exception ex)
-        {
-            UnhandledException?.Invoke(sender, new ExceptionEventArgs(ex));
-        }
-
         private void Subscribe(Action onResolved, Action<Exception> onRejected)
         {
             core.Subscribe(() =>
@@ -284,20 +212,6 @@ namespace RSG
                 if (PromiseCore.Try(onResolved, result.Reject))
                 {
                     result.Resolve();
-                }
-            }, result.Reject);
-            return result;
-        }
-
-        public IPromise Then(Func<IPromise> onResolved)
-        {
-            Promise result = new Promise();
-            Subscribe(() =>
-            {
-                IPromise next = null;
-                if (PromiseCore.Try(() => next = onResolved(), result.Reject))
-                {
-                    Forward(next, result);
                 }
             }, result.Reject);
             return result;
@@ -330,15 +244,9 @@ namespace RSG
             return result;
         }
 
-        public void Done(Action onResolved)
-        {
-            Subscribe(() => PromiseCore.Try(onResolved, ex => PromiseCore.Report(this, ex)),
-                      ex => PromiseCore.Report(this, ex));
-        }
-
         public void Done()
         {
-            Subscribe(() => { }, ex => PromiseCore.Report(this, ex));
+            Subscribe(() => { }, ex => PromiseCore.Report(ex));
         }
 
         internal static void Forward(IPromise from, Promise to)
@@ -354,13 +262,8 @@ namespace RSG
 
     public class Promise<T> : IPromise<T>
     {
-        private readonly PromiseCore core;
+        private readonly PromiseCore core = new PromiseCore();
         private T value;
-
-        public Promise()
-        {
-            core = new PromiseCore(this);
-        }
 
         public PromiseState CurState { get { return core.State; } }
 
@@ -519,17 +422,6 @@ namespace RSG
                 }
             });
             return result;
-        }
-
-        public void Done(Action<T> onResolved)
-        {
-            Subscribe(v => PromiseCore.Try(() => onResolved(v), ex => PromiseCore.Report(this, ex)),
-                      ex => PromiseCore.Report(this, ex));
-        }
-
-        public void Done()
-        {
-            Subscribe(v => { }, ex => PromiseCore.Report(this, ex));
         }
 
         internal static void Forward(IPromise<T> from, Promise<T> to)
