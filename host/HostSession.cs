@@ -207,7 +207,8 @@ namespace Host
                         else target.SendMessage(p[2], SendMessageOptions.RequireReceiver);
                         break;
                     case "console":
-                        MobileConsole.CommandRunner.Run(string.Join(" ", p.Skip(1)));
+                        MobileConsole.CommandRunner.Run(string.Join(" ", p.Skip(1).Where(w => !w.Contains('='))),
+                                                        p.Skip(1).Where(w => w.Contains('=')).ToArray());
                         break;
                     case "pause":
                         Engine.SendMessageToAll("OnApplicationPause", true);

@@ -207,10 +207,10 @@ namespace Tests
         public void G8_ConsoleSetsGroup()
         {
             Start(group: 2);
-            Assert.True(S.Execute("console Debug/ABTestAds"));
-            Assert.Equal(0, GameController.Instance.GetABTestGroup());
+            Assert.True(S.Execute("console Debug/ABTestAds index=3"));
+            Assert.Equal(3, GameController.Instance.GetABTestGroup());
             Restart();
-            Assert.Equal(0, DataSaveModule.Load<SaveManager>().AbTestAds);
+            Assert.Equal(3, DataSaveModule.Load<SaveManager>().AbTestAds);
         }
 
         // Three end games, the last 41 s after a rewarded ad: the base pacing (every 3 games, 20-40 s)

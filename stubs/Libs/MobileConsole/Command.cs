@@ -1,6 +1,6 @@
 // Stand-in for the MobileConsole in-game debug console: the Command base class, the attribute that
-// names a command, and CommandRunner.Run(name) (stand-in, used by the host) which runs the command
-// of that name the way the console's button does.
+// names a command, and CommandRunner.Run(name, var=value...) (stand-in, used by the host) which sets
+// the command's variables and runs it the way the console's fields and button do.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -34,9 +34,10 @@ namespace MobileConsole
     {
         /// <summary>
         /// Creates the Command subclass whose ExecutableCommand name is the given name (searching the
-        /// loaded assemblies), initialises its variables and executes it. False when none has it.
+        /// loaded assemblies), initialises its variables, sets those given as "field=value" as the
+        /// console's fields do, and executes it. False when none has it.
         /// </summary>
-        public static bool Run(string name)
+        public static bool Run(string name, params string[] variables)
         {
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -63,6 +64,13 @@ namespace MobileConsole
                     Command command = (Command)Activator.CreateInstance(type);
                     command.InitDefaultVariableValue();
                     command.OnVariableValueLoaded();
+                    foreach (string variable in variables)
+                    {
+                        string[] pair = variable.Split('=', 2);
+                        FieldInfo field = type.GetField(pair[0]);
+                        field.SetValue(command, Convert.ChangeType(pair[1], field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                        command.OnValueChanged(pair[0]);
+                    }
                     Debug.Log("MobileConsole: execute " + name);
                     command.Execute();
                     return true;
