@@ -12,11 +12,6 @@ namespace AlreNor.Tools.Unity
 		[SerializeField]
 		private string m_SceneName;
 
-		public string SceneName
-		{
-			get { return m_SceneName; }
-		}
-
 		public static implicit operator string(SceneField sceneField)
 		{
 			return sceneField == null ? null : sceneField.m_SceneName;
