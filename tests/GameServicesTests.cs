@@ -171,6 +171,7 @@ namespace Tests
             OldGameEvents.EndGame(GAME_TYPE.STAGE, COMPLETION_STATUS.COMPLETE, 5f, false, "", 0);
             Engine.Tick();
             Assert.Contains("stage retry 1 {name=0}", FB.LoggedEvents);
+            Assert.Contains("stage score {value=5, name=0}", UA.Events);
             Assert.DoesNotContain(FB.LoggedEvents, e => e.StartsWith("stage attempt") || e.StartsWith("JailbreakStatus"));
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using AlreNor.Services.GameTools.PatternSpawner;
 using AlreNor.Services.GameTools.Pooling;
@@ -81,6 +82,9 @@ namespace Tests
             m.Reset();
             Assert.Equal("C", Spawn(m, "level", 0, 1));
             Assert.Equal(Vector3.zero, m.SpawnedPatterns[0].transform.position);
+            // The length comes from the definition whose range holds the stage.
+            m.secondLaw.LevelDefinitions[2].Patterns.Add(new PatternSelection());
+            Assert.Equal(new[] { 3, 3, 2, 2 }, new[] { -1, 1, 2, 9 }.Select(m.GetLengthOfStage));
         }
 
         [Theory]

@@ -143,7 +143,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 
         public static void SendEvent(string key, Dictionary<string, object> parameters, PROVIDERS providersMask = PROVIDERS.ALL & ~PROVIDERS.TENJIN)
         {
-            SendEvent(key, 1, parameters, providersMask);
+            SendEvent(key, parameters != null && parameters.TryGetValue("value", out object value) ? Convert.ToSingle(value) : 1, parameters, providersMask);
         }
 
         public static void SendEvent(string key, float value, Dictionary<string, object> parameters, PROVIDERS providersMask = PROVIDERS.ALL & ~PROVIDERS.TENJIN)
@@ -153,8 +153,8 @@ namespace AlreNor.Services.ExternalServices.Analytics
                 parameters = new Dictionary<string, object>();
             }
 
-            // Overwrites any "value" key already in the caller's dictionary, and changes the
-            // caller's dictionary itself.
+            // Writes the value into the caller's dictionary itself; the overload without a value
+            // passes on a "value" the caller already put there.
             parameters["value"] = value;
 
 			// Sending is deferred to a coroutine, so events sent before the providers are ready

@@ -66,10 +66,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 			{
 				level = DebugLevel.LevelIndex;
 			}
-			// Clamped to the list, so out-of-range stages report the first or last definition's
-			// length.
-			level = Mathf.Clamp(level, 0, LevelDefinitions.Count - 1);
-			return LevelDefinitions[level].Patterns.Count;
+			return GetCurrentLevelDefinition(level).Patterns.Count;
 		}
 
 		/// <summary>
