@@ -13,8 +13,8 @@ namespace Host
     /// Runs the frames and turns host actions into what Unity would deliver: button clicks (a
     /// public method called by name), trigger contacts, animation events, console commands and the
     /// application's pause, focus and quit messages. There is no collision engine, so each frame
-    /// a ball that moves below the goal's y is given the trigger contact with the goal that Unity's
-    /// physics would give.
+    /// the closed start door holds the balls above it, and a ball that moves below the goal's y is
+    /// given the trigger contact with the goal that Unity's physics would give.
     /// </summary>
     public class HostSession
     {
@@ -42,6 +42,7 @@ namespace Host
         public void Frame()
         {
             Engine.Tick();
+            HoldAtDoor();
             DeliverGoalContacts();
         }
 
@@ -55,6 +56,22 @@ namespace Host
         IEnumerable<Ball> RacingBalls()
         {
             return Scene.GetAll<Ball>().Where(b => b != null && b.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>
+        /// While the start door is closed (no "Trigger" since its Rebind), the active balls rest
+        /// on it, as its collider holds them at the start.
+        /// </summary>
+        void HoldAtDoor()
+        {
+            if (Scene.StartDoor == null || Scene.StartDoor.Triggers.Contains("Trigger")) return;
+            float doorY = Scene.StartDoor.transform.position.y;
+            foreach (Ball ball in RacingBalls().Where(b => b.transform.position.y < doorY))
+            {
+                Vector3 p = ball.transform.position;
+                ball.transform.position = new Vector3(p.x, doorY, p.z);
+                ball.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            }
         }
 
         void DeliverGoalContacts()
@@ -124,6 +141,13 @@ namespace Host
         {
             Component target = Scene.Get(typeName);
             if (target == null) throw new ArgumentException("no component " + typeName + " in the scene");
+            // A method a scene Button carries is called through that Button, as a touch calls it.
+            if (Scene.ButtonCalls.TryGetValue(target.GetType().Name + "." + methodName, out Button button))
+            {
+                if (arg != null) throw new ArgumentException("the Button's call to " + methodName + " takes no argument");
+                Press(button);
+                return null;
+            }
             // One argument at most, as a persistent call; parameters with defaults may follow.
             MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .Where(m => m.Name == methodName && Callable(m, arg))
@@ -133,6 +157,17 @@ namespace Host
             if (method == null) throw new ArgumentException("no public method " + methodName + (arg == null ? "()" : "(" + arg + ")") + " on " + target.GetType().Name);
             object[] args = method.GetParameters().Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
             return method.Invoke(target, args);
+        }
+
+        /// <summary>A touch on a Button: its onClick listeners run unless it is hidden or not interactable.</summary>
+        public void Press(Button button)
+        {
+            if (!button.gameObject.activeInHierarchy || !button.IsInteractable())
+            {
+                Console.WriteLine("[host] " + button.name + " refused the touch (" + (button.IsInteractable() ? "hidden" : "not interactable") + ")");
+                return;
+            }
+            button.onClick.Invoke();
         }
 
         static bool Callable(MethodInfo m, string arg)
@@ -190,8 +225,9 @@ namespace Host
                     case "click":
                         if (p.Length == 2)
                         {
-                            // A touch on the Button of that object: its onClick listeners run.
-                            FindObject(p[1]).GetComponent<Button>().onClick.Invoke();
+                            Button button = FindObject(p[1]).GetComponent<Button>();
+                            if (button == null) throw new ArgumentException("no Button on " + p[1]);
+                            Press(button);
                             break;
                         }
                         object result = Click(p[1], p[2], p.Length > 3 ? string.Join(" ", p.Skip(3)) : null);
@@ -275,6 +311,11 @@ namespace Host
             {
                 if (string.IsNullOrEmpty(text.text)) continue;
                 Console.WriteLine("  " + (text.gameObject.activeInHierarchy ? "*" : " ") + " " + text.name + ": " + text.text.Replace("\n", " "));
+            }
+            Console.WriteLine("[state] images with a sprite (* = shown):");
+            foreach (Image image in Scene.GetAll<Image>().Where(i => i.sprite != null))
+            {
+                Console.WriteLine("  " + (image.gameObject.activeInHierarchy ? "*" : " ") + " " + image.name + ": " + image.sprite.name);
             }
             CoinsController coins = Scene.Get<CoinsController>();
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[state] coins {0}, league total {1}, premium {2}, stage {3}, A/B group {4}, time scale {5}",

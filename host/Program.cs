@@ -8,7 +8,7 @@ namespace Host
     /// <summary>
     /// The start: settings, the game's server stand-in on loopback, the race scene, then host
     /// actions read from standard input, one a line.
-    ///   dotnet run --project host -- [--prefs PATH] [--server-data FILE] &lt; actions.txt
+    ///   dotnet run --project host -- [--prefs PATH] [--server-data FILE] [--launch-notification DATA] &lt; actions.txt
     /// </summary>
     public static class Program
     {
@@ -18,13 +18,16 @@ namespace Host
             // The race scene's start asks the server nothing; --server-data gives it answers
             // (a JSON object mapping request path to answer) for runs that need them.
             string serverData = null;
+            // --launch-notification DATA: the app is opened from a notification carrying DATA.
+            string launchNotification = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
                 else if (args[i] == "--server-data" && i + 1 < args.Length) serverData = args[++i];
+                else if (args[i] == "--launch-notification" && i + 1 < args.Length) launchNotification = args[++i];
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--prefs PATH] [--server-data FILE] < actions");
+                    Console.Error.WriteLine("usage: Host [--prefs PATH] [--server-data FILE] [--launch-notification DATA] < actions");
                     return 2;
                 }
             }
@@ -40,6 +43,11 @@ namespace Host
             // The store's catalogue for the no-ads bundles (localized prices).
             UnityEngine.Purchasing.StoreStandIn.Prices[RaceScene.NoAdsBundles[0]] = "$2.99";
             UnityEngine.Purchasing.StoreStandIn.Prices[RaceScene.NoAdsBundles[1]] = "$7.99";
+
+            if (launchNotification != null)
+            {
+                Assets.SimpleAndroidNotifications.NotificationManager.LaunchNotification = new Assets.SimpleAndroidNotifications.Data.NotificationCallback { Data = launchNotification };
+            }
 
             RaceScene scene = RaceScene.Build();
             HostSession session = new HostSession(scene) { Server = server };

@@ -38,6 +38,12 @@ namespace Host
         /// <summary>The goal (layer 11) the balls finish on.</summary>
         public GameObject Goal { get; private set; }
 
+        /// <summary>The start door's animator: closed until Play's "Trigger", closed again by Rebind.</summary>
+        public Animator StartDoor { get; private set; }
+
+        /// <summary>The scene's Buttons by the call they carry ("Type.Method").</summary>
+        public IDictionary<string, Button> ButtonCalls { get; } = new Dictionary<string, Button>();
+
         string _upgradesPath;
 
         /// <summary>
@@ -203,11 +209,13 @@ namespace Host
                 sp.transform.position = new Vector3((i % 5 - 2) * 1.2f, -(i / 5) * 0.8f - (i % 2) * 0.2f, 0);
             }
 
-            // Start door and its push zones.
+            // Start door, just below the start grid, and its push zones.
             GameObject start = Add("Start");
             StartBehaviour startBehaviour = On<StartBehaviour>(start);
             GameObject door = Add("StartDoor", start.transform);
-            Set(startBehaviour, "_startDoorAnimator", On<Animator>(door));
+            door.transform.position = new Vector3(0, -((nbPositions - 1) / 5) * 0.8f - 0.7f, 0);
+            StartDoor = On<Animator>(door);
+            Set(startBehaviour, "_startDoorAnimator", StartDoor);
             for (int i = 0; i < 2; i++)
             {
                 GameObject zone = Add("PushZone" + (i + 1), start.transform);
@@ -324,6 +332,25 @@ namespace Host
                 ((GameObject)SceneFiller.Get(ads, field)).SetActive(false);
             }
             ((GameObject)SceneFiller.Get(Get<CoinsController>(), "_doubleEffectGameObject")).SetActive(false);
+
+            // The Buttons' calls: the upgrades, the next league, and the welcome-back popup's close.
+            CoinsController coins = Get<CoinsController>();
+            Action<Button, string, UnityEngine.Events.UnityAction> call = (button, key, action) =>
+            {
+                button.onClick.AddListener(action);
+                ButtonCalls[key] = button;
+            };
+            call((Button)SceneFiller.Get(ui, "_buttonUpgradeWave"), "CoinsController.UpgradeWave", () => coins.UpgradeWave());
+            call((Button)SceneFiller.Get(ui, "_buttonUpgradeBlob"), "CoinsController.UpgradeBlob", () => coins.UpgradeBlob());
+            call((Button)SceneFiller.Get(ui, "_buttonUpgradeFever"), "CoinsController.UpgradeStar", () => coins.UpgradeStar());
+            call((Button)SceneFiller.Get(ui, "_buttonUpgradeFreeze"), "CoinsController.UpgradeSlowTime", () => coins.UpgradeSlowTime());
+            call((Button)SceneFiller.Get(ui, "_buttonUpgradeMonet"), "CoinsController.UpgradeMonet", () => coins.UpgradeMonet());
+            call((Button)SceneFiller.Get(ui, "_buttonUpgradeMarble"), "CoinsController.UpgradeBalls", coins.UpgradeBalls);
+            call(On<Button>((GameObject)SceneFiller.Get(ui, "_buttonNextLeagueGameObject")), "UiController.ClickedOnUpgradeLeague", ui.ClickedOnUpgradeLeague);
+            GameObject welcomeBack = (GameObject)SceneFiller.Get(ui, "_welcomeBackGameObject");
+            Button close = On<Button>(Add("CloseWelcomeBack", welcomeBack.transform));
+            close.onClick.AddListener(() => welcomeBack.SetActive(false));
+            close.onClick.AddListener(ui.OpenWIPAfterWelcomeback);
         }
 
         GameObject MakeBall(string name, Transform parent, bool isPlayer)

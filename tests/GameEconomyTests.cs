@@ -56,6 +56,9 @@ namespace Tests
             Assert.Equal("$ 100", T("_textCostWave"));
             Assert.Equal("+ 10 %", T("_textBonusWave"));
             Assert.False(((Button)Ui("_buttonUpgradeWave")).interactable);
+            // The greyed-out button refuses the touch.
+            S.Click("CoinsController", "UpgradeWave");
+            Assert.Equal(60, Coins);
             GameObject card = ((GameObject[])F(C, "_carteKiwis"))[0];
             Wait(1.2f);
             Assert.True(card.activeSelf);
@@ -114,6 +117,7 @@ namespace Tests
         public void G5_LeagueRewardPerLevel(int from, string name, double gain)
         {
             Start(league: from);
+            U.UnlockLeagueButton();
             S.Click("UiController", "ClickedOnUpgradeLeague");
             Assert.Equal(from + 2, C.GetPremiumMoney());
             Assert.Equal(name + " LEAGUE", T("_textNewLeague"));
@@ -285,6 +289,7 @@ namespace Tests
         {
             Start();
             int n = RatingDialog.Requests.Count;
+            U.UnlockLeagueButton();
             S.Click("UiController", "ClickedOnUpgradeLeague");
             Assert.Equal(n, RatingDialog.Requests.Count);
             S.Click("UiController", "ClickedOnUpgradeLeague");

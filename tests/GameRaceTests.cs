@@ -53,10 +53,16 @@ namespace Tests
             Assert.True(On(Ui, "_dashButton") && On(Ui, "_vipPopupGameObject") && !On(Ui, "_freezeButton") && !On(Ui, "_marbleWindow"));
             Assert.Equal("RACE 2|70", Txt(Ui, "_textCurrentRace") + "|" + Txt(Ui, "_textCurrentCoins"));
             Assert.Empty(Door.Triggers);
+            // The closed door holds the balls at the start until Play opens it.
+            H.Advance(4);
+            Assert.Empty(H.Finishes);
+            Assert.All(S.GetAll<Ball>().Where(b => b.gameObject.activeInHierarchy), b => Assert.True(b.transform.position.y >= Door.transform.position.y));
             H.Click("UiController", "ShowVIP", "false");
             H.Click("UiController", "ShowVIP", "false");
             Assert.False(On(Ui, "_vipPopupGameObject"));
             Assert.Equal(new[] { "Trigger" }, Door.Triggers);
+            H.Race();
+            Assert.Equal(6, H.Finishes.Count);
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace Tests
         public void GameEventsFanOutToEveryProviderButTenjin()
         {
             HostSession session = Start();
-            session.Click("CoinsController", "UpgradeWave", "true");
+            session.Click("CoinsController", "UpgradeWithAds", "0");
             session.Frame();
             Assert.Contains("wave upgrade {value=1, name=2}", UA.Events);
             Assert.Contains("wave upgrade 1 {name=2}", FB.LoggedEvents);

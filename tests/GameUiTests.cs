@@ -133,7 +133,7 @@ namespace Tests
             session.Click("CoinsController", "TutoMarble");
             Assert.Equal("ADD NEW MARBLE", text.text);
 
-            session.Click("CoinsController", "UpgradeWave", "true");
+            session.Click("CoinsController", "UpgradeWithAds", "0");
             text.text = "";
             session.Click("CoinsController", "TutoDash");
             Assert.Equal("", text.text);
