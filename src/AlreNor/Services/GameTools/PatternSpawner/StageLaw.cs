@@ -62,10 +62,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 
 		public int GetLengthOfLevel(int level)
 			{
-			if (DebugLevel.IsActive)
-			{
-				level = DebugLevel.LevelIndex;
-			}
+			// GetCurrentLevelDefinition applies the debug level and negative stages.
 			return GetCurrentLevelDefinition(level).Patterns.Count;
 		}
 
