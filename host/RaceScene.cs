@@ -333,6 +333,28 @@ namespace Host
             }
             ((GameObject)SceneFiller.Get(Get<CoinsController>(), "_doubleEffectGameObject")).SetActive(false);
 
+            // Each window holds its own Buttons and texts, so hiding the window hides them too.
+            Dictionary<string, string[]> windows = new Dictionary<string, string[]>
+            {
+                { "_dashUpgrade", new[] { "_buttonUpgradeWave", "_textLevelWave", "_textCostWave", "_textBonusWave" } },
+                { "_blobUpgrade", new[] { "_buttonUpgradeBlob", "_textLevelBlob", "_textCostBlob", "_textBonusBlob" } },
+                { "_feverUpgrade", new[] { "_buttonUpgradeFever", "_textLevelFever", "_textCostFever", "_textBonusFever" } },
+                { "_freezeUpgrade", new[] { "_buttonUpgradeFreeze", "_textLevelFreeze", "_textCostFreeze", "_textBonusFreeze" } },
+                { "_moneyWindow", new[] { "_buttonUpgradeMonet", "_textCostMonet", "_textBonusMonet" } },
+                { "_marbleWindow", new[] { "_buttonUpgradeMarble", "_textCostMarble", "_textBonusMarble" } },
+                { "_leagueWindow", new[] { "_buttonNextLeagueGameObject", "_textCostLeague" } },
+                { "_welcomeBackGameObject", new[] { "_textWbRace", "_textWbGain", "_textButtonWbGain", "_buttonDoubleWelcomeBack", "_buttonDoubleWelcomeBackPremium" } },
+            };
+            foreach (KeyValuePair<string, string[]> window in windows)
+            {
+                Transform parent = ((GameObject)SceneFiller.Get(ui, window.Key)).transform;
+                foreach (string field in window.Value)
+                {
+                    object part = SceneFiller.Get(ui, field);
+                    (part as GameObject ?? ((Component)part).gameObject).transform.SetParent(parent, false);
+                }
+            }
+
             // The Buttons' calls: the upgrades, the next league, and the welcome-back popup's close.
             CoinsController coins = Get<CoinsController>();
             Action<Button, string, UnityEngine.Events.UnityAction> call = (button, key, action) =>

@@ -47,6 +47,10 @@ namespace Tests
             Run();
             Assert.False(On(Ui, "_dashButton") || On(Ui, "_settingsGameObject") || On(Ui, "_vipPopupGameObject"));
             Assert.Equal(new[] { "Trigger" }, Door.Triggers);
+            // The hidden wave window's upgrade Button refuses the touch, coins or not.
+            H.Click("CoinsController", "AddCoins", "100");
+            H.Click("CoinsController", "UpgradeWave");
+            Assert.Equal(100, Money);
             Save.CurrentStage = 1;
             Save.Coins = 70;
             Rerun();
@@ -156,6 +160,8 @@ namespace Tests
         public void G11_SaveSurvivesARestart()
         {
             Run();
+            Save.CurrentStage = 1;
+            Rerun();
             H.Click("CoinsController", "AddCoins", "500");
             H.Click("CoinsController", "UpgradeWave");
             H.Click("CoinsController", "AddPremiumMoney", "4");
