@@ -125,7 +125,7 @@ public class AdsManager : MonoBehaviour
                 {
                     Debug.Log(result);
 
-                    SubscriptionManager.Instance.Init(false)
+                    return SubscriptionManager.Instance.Init(false)
                         .Then((b) =>
                         {
                             bool fromCache = false;

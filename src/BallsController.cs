@@ -72,7 +72,6 @@ public class BallsController : MonoBehaviour
 
         // For this index
         int index = _leagueUpgradable.GetCurrentNbMarble() - nbMarbleLimited + 1;
-        nbMarbleLimited++;
 
         for (int i = 0, n = BallList.Count; i < n; i++)
         {

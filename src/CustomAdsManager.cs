@@ -90,6 +90,7 @@ public class CustomAdsManager : AdsManager
         //  A/B Test Optimisation of interstitials at S3
         if (_gameController.GetABTestGroup() == 1) // No Interstitials at S3
         {
+            GameEvents.OpenMenu("GAME");
             _gameController.Play();
             return;
         }
@@ -123,7 +124,11 @@ public class CustomAdsManager : AdsManager
                 _gameController.Play();
             });
         }
-        else _gameController.Play();
+        else
+        {
+            GameEvents.OpenMenu("GAME");
+            _gameController.Play();
+        }
     }
 
     public void ChangeInterstitialTimer(float min, float max, int nbGame)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 
@@ -36,8 +37,8 @@ public class DoubleStringify : MonoBehaviour
         string decimalPart = string.Empty;
         int suffixIndex = 0;
         // Each pass strips three digits, and decimalPart keeps the group right after the leading
-        // one. 1234567 gives "1", "234" and index 2, which is M.
-        while (integerPart.Length >= 4)
+        // one. 1234567 gives "1", "234" and index 2, which is M. A minus sign is not a digit.
+        while (integerPart.TrimStart('-').Length >= 4)
         {
             decimalPart = integerPart.Substring(integerPart.Length - 3);
             integerPart = integerPart.Substring(0, integerPart.Length - 3);
@@ -53,11 +54,11 @@ public class DoubleStringify : MonoBehaviour
             lastDigits = int.Parse(decimalPart) % 100;
         }
         string result = string.Empty;
-        // A kept part ending in 9 gets 0.01 added. 1290000 at precision 2 becomes 1.29 + 0.01 and
-        // shows as 1.3M.
+        // A kept part ending in 9 gets one unit of its last place added. 1290000 at precision 2
+        // becomes 1.29 + 0.01 and shows as 1.3M. The parts are read with a dot whatever the culture.
         if (lastDigits % 10 - 9 == 0)
         {
-            result = System.Math.Round(double.Parse(integerPart + "." + decimalPart) + 0.01, precision).ToString();
+            result = System.Math.Round(double.Parse(integerPart + "." + decimalPart, CultureInfo.InvariantCulture) + System.Math.Pow(10, -precision), precision).ToString();
         }
         else if (decimalPart == "00")
         {
@@ -65,7 +66,7 @@ public class DoubleStringify : MonoBehaviour
         }
         else
         {
-            result = double.Parse(integerPart + "." + decimalPart).ToString();
+            result = double.Parse(integerPart + "." + decimalPart, CultureInfo.InvariantCulture).ToString();
         }
         string suffix;
         // Past Q the suffixes become letter pairs: index 6 is "aa", 7 is "ab" and 32 is "ba".
@@ -94,7 +95,7 @@ public class DoubleStringify : MonoBehaviour
         string decimalPart = string.Empty;
         int suffixIndex = 0;
         string suffix;
-        while (integerPart.Length >= 4)
+        while (integerPart.TrimStart('-').Length >= 4)
         {
             decimalPart = integerPart.Substring(integerPart.Length - 3);
             integerPart = integerPart.Substring(0, integerPart.Length - 3);

@@ -90,14 +90,15 @@ namespace PatternSpawner{
                 _patternSpawnerManager.SetOldEndPosition(_initSpawnTransf);
                 return;
             }
-            // Each pattern is requested only after the previous one resolves. On failure the chain
-            // stops, leaving the finish unmoved and dict uncleared.
+            // Each pattern is requested only after the previous one resolves. A failed request is
+            // logged and skipped, so the chain still ends with the finish and a cleared dict.
             _patternSpawnerManager.SpawnPattern(dict).ThenInMainThread(transf => {
                 _currentPatternUsed.Add(transf.GetComponent<PatternController>());
                 transf.gameObject.SetActive(true);
                 SpawnPattern(index);
             }).Catch(error => {
                 Debug.Log(error.Message);
+                SpawnPattern(index);
             });
         
         }

@@ -42,6 +42,7 @@ namespace AlreNor.Hub
 				if (!this)
 					return;
 
+				Loader.SetActive(false);
 				foreach(AbstractPage page in pages)
 				{
 					page.Init(this);

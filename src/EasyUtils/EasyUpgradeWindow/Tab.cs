@@ -12,10 +12,9 @@ namespace EasyUtils.EasyUpgradeWindow
     public class Tab : MonoBehaviour
     {
         /// <summary>
-        /// Static, so one delegate serves every tab; the most recently awoken UpgradeWindow
-        /// replaces it.
+        /// Set by the UpgradeWindow that holds this tab.
         /// </summary>
-        internal static UnityAction<Tab> onClick;
+        internal UnityAction<Tab> onClick;
         [SerializeField] internal GameObject toggledObj;
         private Button _togglebttn;
 

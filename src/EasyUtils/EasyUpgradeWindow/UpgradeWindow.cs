@@ -56,10 +56,6 @@ namespace EasyUtils.EasyUpgradeWindow
             _tabsGroup = GetComponentInChildren<TabsGroup>();
             _windowsGroup = GetComponentInChildren<WindowsGroup>();
 
-            // Overwrites any handler set by another window, so only the last window to awake gets
-            // tab clicks.
-            Tab.onClick = OnClickTab;
-
             CreateInitialTabs();
 
         }
@@ -132,6 +128,8 @@ namespace EasyUtils.EasyUpgradeWindow
             Frame f = new Frame();
 
             f.tab = tab;
+            // Each tab reports its clicks to the window that holds it.
+            f.tab.onClick = OnClickTab;
             // Records the page's sibling index before it is hidden.
             f.startingObjIndex = tab.toggledObj.transform.GetSiblingIndex();
 

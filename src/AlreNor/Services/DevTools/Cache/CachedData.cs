@@ -118,6 +118,7 @@ namespace AlreNor.Services.DevTools.Cache
             // Replaces the raw node with the converted object, so later calls return the same
             // instance without converting again.
             Data.AsArray[0] = result;
+            FromCache = false;
             return result;
         }
     }

@@ -15,7 +15,8 @@ namespace AlreNor.Services.DevTools.Cache
     /// An in-memory cache backed by PlayerPrefs. Every entry is stored as a JSON array with a
     /// lifetime and a write timestamp, and the persisted key is prefixed with the product name and
     /// environment. Keys cached without keepOnLogout are recorded under KEY_FOR_KEYS so RemoveAll
-    /// can delete them.
+    /// can delete them. The memory copy is keyed like the stored one, and every thread takes the
+    /// _cacheData lock to touch it or the key list.
     /// </summary>
     public static class DataCache
     {
@@ -25,8 +26,8 @@ namespace AlreNor.Services.DevTools.Cache
         private const string KEY_FOR_KEYS = "key_for_keys";
 
         /// <summary>
-        /// This captures whichever thread first touches the class. PlayerPrefs writes are routed to
-        /// that thread.
+        /// This captures whichever thread first touches the class. PlayerPrefs reads and writes are
+        /// routed to that thread.
         /// </summary>
         private static readonly Thread MainThread = Thread.CurrentThread;
         private static readonly DateTime JAN1_ST1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
@@ -188,23 +189,31 @@ namespace AlreNor.Services.DevTools.Cache
 
             // The lifetime is time multiplied by the millisecond factor of timeUnit, so -1 in
             // milliseconds stays negative and means no expiry. The memory copy is updated at once,
-            // while the PlayerPrefs write may be deferred to the main thread.
-            _cacheData[key] = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+            // while the PlayerPrefs write may be deferred to the main thread; it stores this entry
+            // even if the memory copy is cleared or removed meanwhile.
+            CachedData cachedData = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+            lock (_cacheData)
+            {
+                _cacheData[GetCacheKey(key, environment)] = cachedData;
+            }
 
             Action onMainThed = () =>
             {
-                StoreData(key, _cacheData[key].ToString(), environment);
+                StoreData(key, cachedData.ToString(), environment);
 
-                // Each key is added to the removable list once. A later keepOnLogout write does
-                // not take it off the list.
-                if (keepOnLogout || _keysToRemove.Contains(key))
+                lock (_cacheData)
                 {
-                    return;
+                    // Each key is added to the removable list once. A later keepOnLogout write does
+                    // not take it off the list.
+                    if (keepOnLogout || _keysToRemove.Contains(key))
+                    {
+                        return;
+                    }
+
+                    _keysToRemove.Add(key);
+
+                    StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
                 }
-
-                _keysToRemove.Add(key);
-
-                StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
             };
 
             ExecuteOnMainThread(onMainThed);
@@ -221,9 +230,13 @@ namespace AlreNor.Services.DevTools.Cache
             CheckIfInitialized();
 
             cachedData = null;
-            if (_cacheData.ContainsKey(key))
+            bool inMemory;
+            lock (_cacheData)
             {
-                cachedData = _cacheData[key];
+                inMemory = _cacheData.TryGetValue(GetCacheKey(key, environment), out cachedData);
+            }
+            if (inMemory)
+            {
                 if (cachedData == null)
                 {
                     RemoveOne(key, environment);
@@ -246,10 +259,14 @@ namespace AlreNor.Services.DevTools.Cache
                         // A corrupt stored string is logged and then deleted by RemoveOne.
                         JSONObject json = JSONNode.Parse(strCacheData).AsObject;
                         cachedData = new CachedData(json);
-                        _cacheData[key] = cachedData;
+                        lock (_cacheData)
+                        {
+                            _cacheData[GetCacheKey(key, environment)] = cachedData;
+                        }
 
+                        // Like the memory path, the caller gets a copy, not the cached node.
                         JSONNode value;
-                        return _cacheData[key].IsValid(out value) ? value.AsArray : null;
+                        return cachedData.IsValid(out value) ? JSON.Parse(value.ToString()).AsArray : null;
                     }
                     catch (Exception e)
                     {
@@ -270,7 +287,10 @@ namespace AlreNor.Services.DevTools.Cache
         {
             CheckIfInitialized();
 
-            _cacheData.Clear();
+            lock (_cacheData)
+            {
+                _cacheData.Clear();
+            }
         }
 
         public static void RemoveAll(WorkspaceSettings.ENVIRONMENT? environment = null)
@@ -311,27 +331,27 @@ namespace AlreNor.Services.DevTools.Cache
                 return;
             }
 
-            for (int i = _keysToRemove.Count - 1; i >= 0; i--)
+            lock (_cacheData)
             {
-                try
+                for (int i = _keysToRemove.Count - 1; i >= 0; i--)
                 {
-                    if (!_keysToRemove[i].AsString.Equals(key))
+                    try
                     {
-                        continue;
+                        if (!_keysToRemove[i].AsString.Equals(key))
+                        {
+                            continue;
+                        }
+
+                        _keysToRemove.Remove(i);
+                        break;
                     }
-
-                    _keysToRemove.Remove(i);
-                    break;
+                    catch (Exception e)
+                    {
+                        Debug.LogError(e.GetBaseException());
+                    }
                 }
-                catch (Exception e)
-                {
-                    Debug.LogError(e.GetBaseException());
-                }
-            }
 
-            if (_cacheData.ContainsKey(key))
-            {
-                _cacheData.Remove(key);
+                _cacheData.Remove(GetCacheKey(key, environment));
             }
 
 
@@ -340,7 +360,10 @@ namespace AlreNor.Services.DevTools.Cache
             {
                 DeleteKey(key, environment);
 
-                StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
+                lock (_cacheData)
+                {
+                    StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
+                }
             };
 
             ExecuteOnMainThread(action);
@@ -360,7 +383,7 @@ namespace AlreNor.Services.DevTools.Cache
         private static string GetData(string key, WorkspaceSettings.ENVIRONMENT? environment = null)
         {
             key = GetCacheKey(key, environment);
-            string value = PlayerPrefs.GetString(key, null);
+            string value = ReadOnMainThread(() => PlayerPrefs.GetString(key, null));
             return value;
         }
             
@@ -381,7 +404,7 @@ namespace AlreNor.Services.DevTools.Cache
         public static bool HasDataKey(string key, WorkspaceSettings.ENVIRONMENT? environment = null)
         {
             key = GetCacheKey(key, environment);
-            return PlayerPrefs.HasKey(key);
+            return ReadOnMainThread(() => PlayerPrefs.HasKey(key));
         }
 
         /// <summary>
@@ -418,7 +441,7 @@ namespace AlreNor.Services.DevTools.Cache
         }
 
         /// <summary>
-        /// PlayerPrefs must be used from the main thread, so calls from other threads are queued
+        /// PlayerPrefs must be used from the main thread, so writes from other threads are queued
         /// for the next Update.
         /// </summary>
         private static void ExecuteOnMainThread(Action action)
@@ -431,6 +454,34 @@ namespace AlreNor.Services.DevTools.Cache
             {
                 MainThreadExecutor.ExecuteInUpdate(action);
             }
+        }
+
+        /// <summary>
+        /// PlayerPrefs reads must run on the main thread too: a read from another thread waits for
+        /// the next Update to make it. No lock is held meanwhile.
+        /// </summary>
+        private static T ReadOnMainThread<T>(Func<T> read)
+        {
+            if (MainThread.Equals(Thread.CurrentThread))
+            {
+                return read();
+            }
+
+            T result = default(T);
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            MainThreadExecutor.ExecuteInUpdate(() =>
+            {
+                try
+                {
+                    result = read();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            done.Wait();
+            return result;
         }
         #endregion
     }

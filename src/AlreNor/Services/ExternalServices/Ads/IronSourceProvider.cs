@@ -137,14 +137,16 @@ namespace AlreNor.Services.ExternalServices.Ads
 		{
 			Debug.Log ("IS : Banner loaded");
 			// Resolve and Reject throw if the promise is already settled, so a second load
-			// callback for the same promise fails here.
-			bannerLoadingPrm.Resolve (true);
+			// callback for the same promise, as when the banner reloads, is not passed on.
+			if (bannerLoadingPrm.CurState == PromiseState.Pending)
+				bannerLoadingPrm.Resolve (true);
 		}
 		//Invoked when the banner loading process has failed.
 		void BannerAdLoadFailedEvent(IronSourceError error)
 		{
 			Debug.Log ("IS : Banner loaded failed " + error.ToString());
-			bannerLoadingPrm.Reject (new Exception("Failed loading banner"));
+			if (bannerLoadingPrm.CurState == PromiseState.Pending)
+				bannerLoadingPrm.Reject (new Exception("Failed loading banner"));
 		}
 		// Invoked when end user clicks on the banner ad
 		void BannerAdClickedEvent()
@@ -401,7 +403,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 
 		public void SetGDPRConsent(GDPREvents.CONSENT_TYPE type)
 		{
-			IronSource.Agent.setConsent(type != GDPREvents.CONSENT_TYPE.DENIED);
+			IronSource.Agent.setConsent(type == GDPREvents.CONSENT_TYPE.ACCEPTED);
 			// Stores the array index, not the enum value, because reading it back indexes
 			// consentTypes.
 			DataCache.CacheValue(GDPRConsentKey, Array.IndexOf(consentTypes,type));

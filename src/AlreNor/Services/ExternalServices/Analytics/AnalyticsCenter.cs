@@ -112,11 +112,15 @@ namespace AlreNor.Services.ExternalServices.Analytics
 
         /// <summary>
         /// Tenjin gets the purchase directly with a null transaction ID, and is left out of the
-        /// default mask so it does not also get the generic IAP event. This call throws if no event
-        /// has yet created the instance.
+        /// default mask so it does not also get the generic IAP event. A transaction sent before any
+        /// event creates the instance creates it.
         /// </summary>
         public static void SendTransaction(string productId, string currencyCode, int quantity, double unitPrice, string transactionId = null, string receipt = null, string signature = null, PROVIDERS providersMask = PROVIDERS.ALL & ~PROVIDERS.TENJIN)
         {
+            if (_instance == null)
+            {
+                Init();
+            }
             _instance.tenjinProvider.TenjinInstance.Transaction(productId, currencyCode, quantity, unitPrice, null, receipt, signature);
 
             Dictionary<string, object> parameters = new Dictionary<string, object>()

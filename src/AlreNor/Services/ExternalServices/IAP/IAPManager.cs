@@ -37,10 +37,13 @@ namespace AlreNor.Services.ExternalServices.IAP
 
 		public static IPromise<ConfigurationBuilder> Init (List <IAPProduct> iapProducts)
 		{
-			if (instance != null)
-				return Promise<ConfigurationBuilder>.Resolved (instance.builder);
+			// A pending or done init is shared; a failed one, or an instance the Instance getter
+			// made without init, starts purchasing now.
+			if (instance != null && instance.initPrm != null && instance.initPrm.CurState != PromiseState.Rejected)
+				return instance.initPrm;
 
-			instance = new IAPManager ();
+			if (instance == null)
+				instance = new IAPManager ();
 			instance.initPrm = new Promise<ConfigurationBuilder> ();
 			instance.InitializePurchasing (iapProducts);
 			return instance.initPrm;
@@ -177,7 +180,6 @@ namespace AlreNor.Services.ExternalServices.IAP
 
 		public static void OnProcessPurchase (PurchaseEventArgs purchaseEventArgs)
 		{
-			string LocalizedString = purchaseEventArgs.purchasedProduct.metadata.localizedPriceString;
 			string CurrencyCode = purchaseEventArgs.purchasedProduct.metadata.isoCurrencyCode;
 
 			var _receipt = (Dictionary<string, object>)MiniJson.JsonDecode (purchaseEventArgs.purchasedProduct.receipt);
@@ -187,10 +189,15 @@ namespace AlreNor.Services.ExternalServices.IAP
 				string ProductId = purchaseEventArgs.purchasedProduct.definition.id;
 				//https://docs.unity3d.com/Manual/UnityIAPPluginsIAPReceipts.html
 
-				double UnitPrice = 0.0;
-				Double.TryParse (LocalizedString, out UnitPrice);
+				// The localized price string carries a currency symbol; the numeric price doesn't.
+				double UnitPrice = (double)purchaseEventArgs.purchasedProduct.metadata.localizedPrice;
 
-				Dictionary<string, object> payloadDict = (Dictionary<string, object>)MiniJson.JsonDecode (Payload);
+				// Only Google Play's payload is JSON; the App Store's and the fake store's are not.
+				Dictionary<string, object> payloadDict = MiniJson.JsonDecode (Payload) as Dictionary<string, object>;
+				if (payloadDict == null) {
+					CompletedIosPurchase (ProductId, CurrencyCode, 1, UnitPrice, _receipt ["TransactionID"] as string, Payload);
+					return;
+				}
 				string receipt = (string)payloadDict ["json"];
 				string signature = (string)payloadDict ["signature"];
 

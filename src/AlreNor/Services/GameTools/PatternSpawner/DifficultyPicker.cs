@@ -32,7 +32,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 				);
 			}
 
-			int difficulty = (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY];
+			int difficulty = DebugPattern.IsActive ? DebugPattern.DifficultyTag : (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY];
 
 			PatternControllerLevelList levelList = null;
 			// If several lists share a Tag, the last one is used here, but GetSpecificPattern uses
@@ -49,8 +49,12 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 			{
 				parameters.Remove(PatternSpawnerManager.INDEX_KEY);
 			}
-			// A missing difficulty leaves levelList null and throws here instead of returning a
-			// rejected promise.
+			if (levelList == null)
+			{
+				return Promise<PatternController>.Rejected(
+					new SystemException("No difficulty level founded for difficulty : " + difficulty)
+				);
+			}
 			parameters.Add(PatternSpawnerManager.INDEX_KEY, levelList.GetRandomIndex());
 
 			return GetSpecificPattern(parameters);
@@ -79,14 +83,8 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 				}
 			}
 
-			int difficulty = (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY];
-			int index = (int)parameters[PatternSpawnerManager.INDEX_KEY];
-
-			if (DebugPattern.IsActive)
-			{
-				difficulty = DebugPattern.DifficultyTag;
-				index = DebugPattern.PatternIndex;
-			}
+			int difficulty = DebugPattern.IsActive ? DebugPattern.DifficultyTag : (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY];
+			int index = DebugPattern.IsActive ? DebugPattern.PatternIndex : (int)parameters[PatternSpawnerManager.INDEX_KEY];
 
 			PatternController pattern = null;
 			// For each level

@@ -24,11 +24,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 				);
 			}
 
-			float score = (float)parameters[PatternSpawnerManager.SCORE_KEY];
-			if (DebugProbability.IsActive)
-			{
-				score = DebugProbability.DebugScore;
-			}
+			float score = DebugProbability.IsActive ? DebugProbability.DebugScore : (float)parameters[PatternSpawnerManager.SCORE_KEY];
 
 			int difficulty = GetRandomDifficulty(score);
 			Dictionary<string, object> additionalParameters;
@@ -86,14 +82,14 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 				weight += probability.Weight;
 			}
 
-			// The upper bound of Range is exclusive for ints, so this draws 0..weight. With
-			// weights 2 and 3, draws 0–2 give the first entry and 3–5 the second, so a draw of 0
-			// slightly favours the first entry. If Probabilities is empty, 0 is returned.
-			int chosenWeight = UnityEngine.Random.Range(0, weight + 1);
+			// The upper bound of Range is exclusive for ints, so this draws 0..weight - 1. With
+			// weights 2 and 3, draws 0–1 give the first entry and 2–4 the second. If Probabilities
+			// is empty, 0 is returned.
+			int chosenWeight = UnityEngine.Random.Range(0, weight);
 			foreach (var probability in Probabilities)
 			{
 				chosenWeight -= probability.Weight;
-				if (chosenWeight <= 0)
+				if (chosenWeight < 0)
 				{
 					return probability.Difficulty;
 				}

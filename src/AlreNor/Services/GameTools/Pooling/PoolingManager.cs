@@ -98,11 +98,11 @@ namespace AlreNor.Services.GameTools.Pooling
 		public T Spawn<T>(Vector3 position, Quaternion rotation, Transform parent) where T : PoolObject
 		{
 			System.Type searchedType = typeof(T);
-			// Matches a prefab whose type is T or a base of T, in list order, and returns the
+			// Matches a prefab whose type is T or a subclass of T, in list order, and returns the
 			// first such match.
 			foreach (PoolObject o in prefabs)
 			{
-				if (o.GetType().IsAssignableFrom(searchedType))
+				if (searchedType.IsAssignableFrom(o.GetType()))
 				{
 					return Spawn(o as T, position, rotation, parent, string.Empty);
 				}
@@ -137,11 +137,15 @@ namespace AlreNor.Services.GameTools.Pooling
 				T instance = null;
 				lock (pool)
 				{
-					// Skips stale entries still flagged as spawned; the last dequeued object is
-					// used even if it is spawned.
+					// Skips stale entries still flagged as spawned, such as a second entry left by
+					// despawning twice; when only those remain, a new instance is made below.
 					while (pool.Count > 0 && (instance == null || instance.IsSpawned))
 					{
 						instance = pool.Dequeue() as T;
+					}
+					if (instance != null && instance.IsSpawned)
+					{
+						instance = null;
 					}
 				}
 

@@ -27,6 +27,7 @@ namespace AlreNor.Services.MetaGame.Shop
         public ShopProduct()
         {
             Prices              = new ShopProductPrices();
+            Assets              = new Dictionary<string, ShopProductAsset>();
             AchievementIds      = new List<string>();
             Released            = true;
             Tags                = new List<string>();
@@ -387,11 +388,23 @@ namespace AlreNor.Services.MetaGame.Shop
                 var currentValue = propertyInfo.GetValue(this);
                 // A null value on the other product never clears the current value.
                 if (otherValue == null) { continue; }
-                if (otherValue == currentValue) { continue; }
+                if (ValueText(otherValue) == ValueText(currentValue)) { continue; }
                 hasChanged = true;
                 propertyInfo.SetValue(this, otherValue);
             }
             return hasChanged;
+        }
+
+        /// <summary>
+        /// What Update compares a property by: prices, assets and tags as JSON, any other value as
+        /// its text, so equal values held in other instances count as unchanged.
+        /// </summary>
+        private static string ValueText(object value)
+        {
+            if (value is ShopProductPrices prices) { return prices.ToJSON().ToString(); }
+            if (value is Dictionary<string, ShopProductAsset> assets) { return assets.ConvertToJSON().ToString(); }
+            if (value is List<string> tags) { var array = new JSONArray(); tags.ForEach(tag => array.Add(tag)); return array.ToString(); }
+            return value?.ToString();
         }
 
         public int CompareTo(ShopProduct shopProduct)
