@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using AlreNor.Services.CustomUserData;
+using AlreNor.Services.ExternalServices.IAP;
+using GameAnalyticsSDK;
 using Host;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -227,6 +231,7 @@ namespace Tests
         public void G8_InterstitialPacingPerGroup(int group, int expected)
         {
             Start(group: group);
+            int events = GameAnalytics.Events.Count;
             S.Click("CustomAdsManager", "RewardedMoneyBuff");
             Wait(1);
             int shown = IronSourceStandIn.Shown.Count;
@@ -236,6 +241,9 @@ namespace Tests
             A.InterstitialThenNextStage();
             Wait(1);
             Assert.Equal(expected, IronSourceStandIn.Shown.Skip(shown).Count(x => x == "interstitial"));
+            // Every ADS menu is followed by the GAME menu again.
+            List<string> menus = GameAnalytics.Events.Skip(events).Where(e => e.StartsWith("design:menu open:")).ToList();
+            Assert.Equal(menus.Count(e => e.Contains(":ADS:")), menus.Count(e => e.Contains(":GAME:")));
         }
 
         [Fact]
@@ -269,10 +277,21 @@ namespace Tests
         [Fact]
         public void G9_PaidVipThenSubscriptionEnds()
         {
+            StoreStandIn.Prices[RaceScene.NoAdsBundles[1]] = "$4.99";
             Start(premium: 1);
             StoreStandIn.PayForTests = true;
             A.BuyNoAdsNoPromise(RaceScene.NoAdsBundles[1]);
             Assert.True(A.HasNoAds);
+            Assert.EndsWith(":1:4.99:receipt:signed", BaseTenjin.Events.Last());
+            // An App Store receipt, whose payload is not JSON, is reported too.
+            Product vip = IAPManager.m_StoreController.products.WithID(RaceScene.NoAdsBundles[1]);
+            typeof(Product).GetProperty("receipt").SetValue(vip, "{\"Store\":\"AppleAppStore\",\"TransactionID\":\"7\",\"Payload\":\"MIIT\"}");
+            IAPManager.OnProcessPurchase((PurchaseEventArgs)Activator.CreateInstance(typeof(PurchaseEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { vip }, null));
+            Assert.EndsWith(":1:4.99:receipt", BaseTenjin.Events.Last());
+            // No interstitial for VIP, and the game menu is back.
+            A.InterstitialThenNextStage();
+            Wait(1);
+            Assert.Equal("design:menu open:GAME:1", GameAnalytics.Events.Last(e => e.StartsWith("design:menu open")));
             Assert.False(On("_vipButtonGameObject") || On("_vipPopupGameObject"));
             GameObject daily = (GameObject)F(A, "_dailyrewardPopupGameObject");
             Assert.True(daily.activeSelf);

@@ -278,6 +278,13 @@ namespace Tests
             H.Advance(0.1f);
             Assert.Equal(3, S.GetAll<SpawnerController>().Count(p => p.gameObject.activeSelf));
             Assert.Equal(-65f, Y("Finish"));
+            // A section the picker cannot serve is skipped: the finish still follows the others.
+            S.Get<PatternSpawnerManager>().levelLaw.LevelDefinitions[1].Patterns[0].Index = 99;
+            spawner.ResetPattern();
+            spawner.NextStage();
+            H.Advance(0.1f);
+            Assert.Equal(2, S.GetAll<SpawnerController>().Count(p => p.gameObject.activeSelf));
+            Assert.Equal(-45f, Y("Finish"));
         }
 
         // ---- Rules: rank suffix and place multiplier, rounding of gains ----

@@ -64,6 +64,7 @@ namespace Tests
             session.Advance(1.1f);
 
             Assert.Equal(consent, AdsCenter.Instance.GetGDPRConsent());
+            Assert.Equal("[Log] IronSource: consent " + (consent == GDPREvents.CONSENT_TYPE.ACCEPTED), Debug.Logs.Last(l => l.Contains("IronSource: consent")));
             // The privacy page opens only while no choice is made.
             Assert.Equal("https://studio.example/#/privacy", Application.OpenedUrls.Single());
             Assert.Null(session.Scene.Find("AcceptButton"));
@@ -178,10 +179,11 @@ namespace Tests
         [Fact]
         public void RatingNoAdsAndTransactionEvents()
         {
+            // A transaction sent before any event.
+            AnalyticsCenter.SendTransaction("vip", "USD", 1, 2.99);
             HostSession session = Start();
             session.Click("AdsManager", "ShowRatingPopup");
             session.Click("AdsManager", "buyNoAds", RaceScene.NoAdsBundles[0]);
-            AnalyticsCenter.SendTransaction("vip", "USD", 1, 2.99);
             session.Frame();
             Assert.Contains("show popup {name=rating, location=end game, value=1}", UA.Events);
             Assert.Contains("design:no ads clicked:1", GameAnalytics.Events);

@@ -149,6 +149,7 @@ namespace Tests
         [InlineData(2000000000, 2, "2B", "2.00", "B")]
         [InlineData(1e18, 2, "1aa", "1.00", "aa")]
         [InlineData(1234.4, 2, "1.23K", "1.23", "K")]
+        [InlineData(1139000, 3, "1.14M", "1.139", "M")]
         public void NumbersGroupByThousandsWithSuffixes(double nb, int precision, string text, string value, string unit)
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
@@ -157,6 +158,15 @@ namespace Tests
             string s = DoubleStringify.Stringify(nb, precision);
             CultureInfo.CurrentCulture = culture;
             Assert.Equal((text, value, unit), (s, f.value, f.unit));
+        }
+
+        [Fact]
+        public void NumbersKeepTheirValueWhereTheDecimalSeparatorIsAComma()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal("1,23M", DoubleStringify.Stringify(1234567)); }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

@@ -29,6 +29,8 @@ namespace Tests
             DataCache.CacheDictionary("s1d", new Dictionary<string, Item> { { "x", new Item { Name = "c" } } });
             DataCache.CacheValue("s1kept", 7, keepOnLogout: true);
             Restart();
+            DataCache.GetJSONArray("s1o", out CachedData stored);
+            Assert.Same(stored.Extract<Item>(), stored.Extract<Item>());
             Assert.Equal("hi", (string)DataCache.GetValue("s1v"));
             Assert.Equal("one", DataCache.GetOne<Item>("s1o").Name);
             Assert.Equal("a,b", string.Join(",", DataCache.GetList<Item>("s1l").Select(i => i.Name)));

@@ -58,6 +58,10 @@ namespace Tests
             Assert.Equal("red", copy.CategoryFields["color"].AsString);
             Assert.Equal(new[] { 100, 3, -1, 2 }, new[] { copy.GetPrice(CURRENCY.COINS), copy.GetPrice(CURRENCY.PREMIUM), copy.GetPrice(CURRENCY.SOFT), copy.GetPrices().Count });
             Assert.True(!copy.AddAsset("model", new ShopProductAsset()) && copy.RemoveAsset("model") && copy.GetAsset("model") == null);
+            Assert.False(p.Update(new ShopProduct(p.ToJSON())));
+            JSONObject noAssets = Product("hats");
+            noAssets.Remove("assets");
+            Assert.True(new ShopProduct(noAssets).AddAsset("model", new ShopProductAsset()));
 
             Server.SetRoute("/achievements/all", "{\"achievements\":{\"a1\":{\"thresholds\":[{},{\"prize\":{\"category_id\":\"hats\",\"product_id\":\"hat\"}},"
                 + "{\"prize\":{\"category_id\":\"hats\",\"product_id\":\"cap\",\"quantity\":2}}]}}}");

@@ -129,6 +129,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ABannerThatLoadsAgainOnItsOwnIsTakenQuietly()
+        {
+            AdsCenter.Init(0f, 0f, 1, false, "app", "user");
+            AdsCenter.Instance.DisplayBanner();
+            Engine.Advance(0.1f);
+            int logs = Debug.Logs.Count;
+            IronSource.Agent.loadBanner(IronSourceBannerSize.BANNER, IronSourceBannerPosition.BOTTOM);
+            Engine.Advance(0.1f);
+            Assert.DoesNotContain(Debug.Logs.Skip(logs), l => l.StartsWith("[Error]") || l.StartsWith("[Exception]"));
+        }
+
+        [Fact]
         public void S16_RewardedLoader_FiresWhenRewardedLoads_UntilDestroyed()
         {
             var loader = new GameObject("loader").AddComponent<RewardedLoaderBehaviour>();

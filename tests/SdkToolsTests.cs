@@ -29,6 +29,8 @@ namespace Tests
             public override void BeforeDespawn() { }
         }
 
+        class GoldCoin : Coin { }
+
         static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name, typeof(RectTransform));
@@ -133,6 +135,18 @@ namespace Tests
         }
 
         [Fact]
+        public void SpawnByTypeTakesASubclassPrefab_AndATwiceDespawnedObjectIsHandedOutOnce()
+        {
+            var m = Pool(new GameObject("Gold").AddComponent<GoldCoin>(), 0);
+            Coin a = m.Spawn<Coin>();
+            Assert.IsType<GoldCoin>(a);
+            a.Despawn();
+            a.Despawn();
+            Engine.Tick();
+            Assert.NotSame(m.Spawn<Coin>(), m.Spawn<Coin>());
+        }
+
+        [Fact]
         public void ADespawnedObjectIsReusedFromTheNextFrameUnderItsOwnKey()
         {
             Coin prefab = new GameObject("Coin").AddComponent<Coin>();
@@ -147,8 +161,7 @@ namespace Tests
             Assert.Equal(1, Coin.Made);
         }
 
-        [Fact]
-        public void UpgradeWindowTabsSelectTheirWindows()
+        static (Button[] buttons, GameObject[] pages) UpgradeWindow()
         {
             var root = new GameObject("Upgrade");
             root.SetActive(false);
@@ -163,7 +176,15 @@ namespace Tests
             }
             root.AddComponent<UpgradeWindow>();
             root.SetActive(true);
-            Button[] buttons = tabs.GetComponentsInChildren<Button>();
+            return (tabs.GetComponentsInChildren<Button>(), pages);
+        }
+
+        [Fact]
+        public void UpgradeWindowTabsSelectTheirWindows()
+        {
+            // Two windows in the scene: each one's tabs switch its own pages.
+            var (buttons, pages) = UpgradeWindow();
+            var (otherButtons, otherPages) = UpgradeWindow();
             Func<bool> first = () => pages[0].activeSelf && !pages[1].activeSelf;
             Assert.True(first());
             buttons[1].onClick.Invoke();
@@ -171,6 +192,8 @@ namespace Tests
             buttons[0].onClick.Invoke();
             Assert.True(first());
             Assert.Equal(1, pages[0].transform.parent.GetSiblingIndex());
+            otherButtons[1].onClick.Invoke();
+            Assert.True(otherPages[1].activeSelf && first());
         }
     }
 }

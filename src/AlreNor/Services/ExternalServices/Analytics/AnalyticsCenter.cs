@@ -113,13 +113,18 @@ namespace AlreNor.Services.ExternalServices.Analytics
         /// <summary>
         /// Tenjin gets the purchase directly with a null transaction ID, and is left out of the
         /// default mask so it does not also get the generic IAP event. A transaction sent before any
-        /// event creates the instance creates it.
+        /// event creates the instance creates it, and waits for Tenjin's Start.
         /// </summary>
         public static void SendTransaction(string productId, string currencyCode, int quantity, double unitPrice, string transactionId = null, string receipt = null, string signature = null, PROVIDERS providersMask = PROVIDERS.ALL & ~PROVIDERS.TENJIN)
         {
             if (_instance == null)
             {
                 Init();
+            }
+            if (_instance.tenjinProvider.TenjinInstance == null)
+            {
+                MainThreadExecutor.ExecuteInUpdate(() => SendTransaction(productId, currencyCode, quantity, unitPrice, transactionId, receipt, signature, providersMask));
+                return;
             }
             _instance.tenjinProvider.TenjinInstance.Transaction(productId, currencyCode, quantity, unitPrice, null, receipt, signature);
 
