@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -41,6 +42,21 @@ namespace Tests
             Assert.Null(DataCache.GetList<Item>("s1l"));
             Assert.False(DataCache.HasDataKey("s1o"));
             Assert.Equal(7, (int)DataCache.GetValue("s1kept"));
+        }
+
+        [Fact]
+        public void DataCache_WorkerThreadsCacheWhileTheMainThreadReads()
+        {
+            Exception error = null;
+            Thread[] workers = new[] { "a", "b" }.Select(prefix => new Thread(() =>
+            {
+                try { for (int i = 0; i < 20000; i++) DataCache.CacheValue(prefix + i, i); }
+                catch (Exception e) { error = e; }
+            })).ToArray();
+            foreach (Thread worker in workers) worker.Start();
+            while (workers.Any(worker => worker.IsAlive)) DataCache.GetValue("a0");
+            Assert.Null(error);
+            Assert.All(Enumerable.Range(0, 20000), i => Assert.Equal(i, (int)DataCache.GetValue("b" + i)));
         }
 
         [Theory]
