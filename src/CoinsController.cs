@@ -696,7 +696,7 @@ public class CoinsController : MonoBehaviour
                 AnalyticsCenter.PROVIDERS.UNITY | AnalyticsCenter.PROVIDERS.FACEBOOK | AnalyticsCenter.PROVIDERS.WEB_GL | AnalyticsCenter.PROVIDERS.ANSWERS | AnalyticsCenter.PROVIDERS.GAME_ANALYTICS);
     }
 
-    public void BuyPremiumKiwi(int value)
+    public void BuyPremiumKiwi(int index)
     {
         // Every premium purchase costs 3. When the balance is short, the VIP panel opens instead
         // and nothing is charged.
@@ -707,10 +707,10 @@ public class CoinsController : MonoBehaviour
         }
         AddPremiumMoney(-3);
         // Goes through the ad path, so no coins are spent on the upgrade.
-        UpgradeWithAds(value);
+        UpgradeWithAds(index);
         // Indices outside 0 to 4 are logged under KIWI_MONET.
         AD_LOCATION location = AD_LOCATION.KIWI_MONET;
-        switch (value)
+        switch (index)
         {
             case 0://Wave
                 location = AD_LOCATION.KIWI_WAVE;
@@ -811,9 +811,9 @@ public class CoinsController : MonoBehaviour
         _isVIP = isVip;
     }
         
-    public void SetKiwiChosen(int value)
+    public void SetKiwiChosen(int index)
     {
-        switch(value){
+        switch(index){
             case 0:
                 _uiController.SetKiwiChosen(_wave);
                 break;

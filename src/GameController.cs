@@ -115,7 +115,7 @@ public class GameController : MonoBehaviour
         }
 
         _welcomeBackGain = _coinsController.GetWelcomeBackCoins(nbRaces);
-        _uiController.SetWelComeBack(_welcomeBackGain, nbRaces);
+        _uiController.SetWelcomeBack(_welcomeBackGain, nbRaces);
         _coinsController.AddCoins(_welcomeBackGain);
         StartCoroutine(_uiController.CheckIfRewardedReady(REWARDED_TYPE.WELCOME_BACK));
         return true;
@@ -182,7 +182,7 @@ public class GameController : MonoBehaviour
             _playerControllers[i].Init();
         }
         _ballsController.SpawnBalls();
-        _uiController.SetClosetTransform(null);
+        _uiController.SetClosestTransform(null);
         _uiController.UpdateCurrentRace();
         OnBoarding(stage + 1);
 

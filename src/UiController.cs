@@ -89,19 +89,19 @@ public class UiController : MonoBehaviour
           if (_closestPlayer != playerTransform)
           {
 
-               if (playerTransform.position.y < _clostPosY - 0.3f)
+               if (playerTransform.position.y < _closestPosY - 0.3f)
                {
                     _closestPlayer = playerTransform;
                     // Clearing the targets first means ProCamera2D only ever follows one marble.
                     _proCamera2D.RemoveAllCameraTargets();
                     _proCamera2D.AddCameraTarget(_closestPlayer);
-                    _clostPosY = _closestPlayer.position.y;
+                    _closestPosY = _closestPlayer.position.y;
                }
 
           }
-          else if (playerTransform.position.y < _clostPosY && _closestPlayer == playerTransform)
+          else if (playerTransform.position.y < _closestPosY && _closestPlayer == playerTransform)
           {
-               _clostPosY = _closestPlayer.position.y;
+               _closestPosY = _closestPlayer.position.y;
           }
 
 
@@ -127,14 +127,14 @@ public class UiController : MonoBehaviour
           }
      }
         
-     public void SetClosetTransform(Transform transf)
+     public void SetClosestTransform(Transform transf)
      {
           _closestPlayer = transf;
           // With the recorded height reset to 0, another marble must drop below -0.3 before it can
           // take the camera.
-          _clostPosY = 0;
+          _closestPosY = 0;
      }
-     public void SetWelComeBack(double gain, int nbRace)
+     public void SetWelcomeBack(double gain, int nbRace)
      {
           _welcomeBackGameObject.SetActive(true);
           _buttonDoubleWelcomeBack.gameObject.SetActive(true);
@@ -143,7 +143,7 @@ public class UiController : MonoBehaviour
 
           // The button offers seven times the gain, rounded up to a whole number. For example,
           // 12.34 × 7 = 86.38 is shown as 87.
-          gain = gain * (double)7;
+          gain = gain * 7;
           if (gain % 1d > 0d) gain += 1 - (gain % 1d);
 
           _textButtonWbGain.text = DoubleStringify.Stringify(gain) + "  $";
@@ -569,97 +569,97 @@ public class UiController : MonoBehaviour
      public void UpdateLeague(Upgradable upgradable, int premiumGain = 0, bool init = false)
      {
 
-          var color = "Bronze 3";
+          var leagueName = "Bronze 3";
           // Any level outside 1 to 16 keeps the "Bronze 3" label and leaves the sprites and rank
           // number as they were.
           switch (upgradable.Level - 1)
           {
                case 0:
-                    color = "Bronze 3";
+                    leagueName = "Bronze 3";
                     _imgCurrentLeague.sprite = _bronzeSprite;
                     _imgNewLeague.sprite = _bronzeSprite;
                     _textCurrentLeague.text = "3";
                     break;
                case 1:
-                    color = "Bronze 2";
+                    leagueName = "Bronze 2";
                     _imgCurrentLeague.sprite = _bronzeSprite;
                     _imgNewLeague.sprite = _bronzeSprite;
                     _textCurrentLeague.text = "2";
                     break;
                case 2:
-                    color = "Bronze 1";
+                    leagueName = "Bronze 1";
                     _imgCurrentLeague.sprite = _bronzeSprite;
                     _imgNewLeague.sprite = _bronzeSprite;
                     _textCurrentLeague.text = "1";
                     break;
                case 3:
-                    color = "Silver 3";
+                    leagueName = "Silver 3";
                     _imgCurrentLeague.sprite = _silverSprite;
                     _imgNewLeague.sprite = _silverSprite;
                     _textCurrentLeague.text = "3";
                     break;
                case 4:
-                    color = "Silver 2";
+                    leagueName = "Silver 2";
                     _imgCurrentLeague.sprite = _silverSprite;
                     _imgNewLeague.sprite = _silverSprite;
                     _textCurrentLeague.text = "2";
                     break;
                case 5:
-                    color = "Silver 1";
+                    leagueName = "Silver 1";
                     _imgCurrentLeague.sprite = _silverSprite;
                     _imgNewLeague.sprite = _silverSprite;
                     _textCurrentLeague.text = "1";
                     break;
                case 6:
-                    color = "Gold 3";
+                    leagueName = "Gold 3";
                     _imgCurrentLeague.sprite = _goldSprite;
                     _imgNewLeague.sprite = _goldSprite;
                     _textCurrentLeague.text = "3";
                     break;
                case 7:
-                    color = "Gold 2";
+                    leagueName = "Gold 2";
                     _imgCurrentLeague.sprite = _goldSprite;
                     _imgNewLeague.sprite = _goldSprite;
                     _textCurrentLeague.text = "2";
                     break;
                case 8:
-                    color = "Gold 1";
+                    leagueName = "Gold 1";
                     _imgCurrentLeague.sprite = _goldSprite;
                     _imgNewLeague.sprite = _goldSprite;
                     _textCurrentLeague.text = "1";
                     break;
                case 9:
-                    color = "Platinum 3";
+                    leagueName = "Platinum 3";
                     _imgCurrentLeague.sprite = _platinumSprite;
                     _imgNewLeague.sprite = _platinumSprite;
                     _textCurrentLeague.text = "3";
                     break;
                case 10:
-                    color = "Platinum 2";
+                    leagueName = "Platinum 2";
                     _imgCurrentLeague.sprite = _platinumSprite;
                     _imgNewLeague.sprite = _platinumSprite;
                     _textCurrentLeague.text = "2";
                     break;
                case 11:
-                    color = "Platinum 1";
+                    leagueName = "Platinum 1";
                     _imgCurrentLeague.sprite = _platinumSprite;
                     _imgNewLeague.sprite = _platinumSprite;
                     _textCurrentLeague.text = "1";
                     break;
                case 12:
-                    color = "Diamond 3";
+                    leagueName = "Diamond 3";
                     _imgCurrentLeague.sprite = _diamondSprite;
                     _imgNewLeague.sprite = _diamondSprite;
                     _textCurrentLeague.text = "3";
                     break;
                case 13:
-                    color = "Diamond 2";
+                    leagueName = "Diamond 2";
                     _imgCurrentLeague.sprite = _diamondSprite;
                     _imgNewLeague.sprite = _diamondSprite;
                     _textCurrentLeague.text = "2";
                     break;
                case 14:
-                    color = "Diamond 1";
+                    leagueName = "Diamond 1";
                     _imgCurrentLeague.sprite = _diamondSprite;
                     _imgNewLeague.sprite = _diamondSprite;
                     _textCurrentLeague.text = "1";
@@ -667,14 +667,14 @@ public class UiController : MonoBehaviour
                case 15:
                     // Legend has no rank number, so the text from the previous league stays in
                     // place.
-                    color = "Legend";
+                    leagueName = "Legend";
                     _imgCurrentLeague.sprite = _legendSprite;
                     _imgNewLeague.sprite = _legendSprite;
                     break;
 
           }
 
-          _textNewLeague.text = color + " LEAGUE";
+          _textNewLeague.text = leagueName + " LEAGUE";
 
           _textGainPremiumleague.text = "+" + premiumGain;
 
@@ -945,8 +945,7 @@ public class UiController : MonoBehaviour
      public void UpdateCurrentRace()
      {
           // Stage is 0-based, so stage 0 is shown as "RACE 1".
-          int value = _gameController.GetCurrentStage() + 1;
-          _textCurrentRace.text = "RACE " + value;
+          _textCurrentRace.text = "RACE " + (_gameController.GetCurrentStage() + 1);
      }
 
      public void ShowVIP(bool active)
@@ -1246,7 +1245,7 @@ public class UiController : MonoBehaviour
      /// <summary>
      /// This is the y of the marble the camera follows, and it only decreases between resets.
      /// </summary>
-     private float _clostPosY;
+     private float _closestPosY;
 
      private ProCamera2D _proCamera2D;
 
