@@ -37,10 +37,10 @@ namespace AlreNor.Hub
 		/// <summary>
 		/// Only Slug gets its color restored; the other labels keep theirs.
 		/// </summary>
-		public void Reset(Color defaultSlug)
+		public void Reset(Color defaultSlugColor)
 		{
 			Slug.text = string.Empty;
-			Slug.color = defaultSlug;
+			Slug.color = defaultSlugColor;
 			FirstName.text = string.Empty;
 			LastName.text = string.Empty;
 			MainField.text = string.Empty;

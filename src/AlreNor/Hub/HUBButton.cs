@@ -17,15 +17,15 @@ namespace AlreNor.Hub
 		/// <summary>
 		/// The label shares the icon colors.
 		/// </summary>
-		public void SetValue(bool val) {
+		public void SetValue(bool selected) {
 			if (button != null)
-				button.color = val ? ButtonSelect : ButtonUnSelect;
+				button.color = selected ? ButtonSelect : ButtonUnSelect;
 
 			if (icon != null)
-				icon.color = val ? IconSelect : IconUnSelect;
+				icon.color = selected ? IconSelect : IconUnSelect;
 
 			if (text != null)
-				text.color = val ? IconSelect : IconUnSelect;
+				text.color = selected ? IconSelect : IconUnSelect;
 		}
 	}
 }

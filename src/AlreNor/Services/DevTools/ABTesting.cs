@@ -75,7 +75,7 @@ namespace AlreNor.Services.DevTools
                         // matches.
                         int rand = random.Next(total);
                         total = 0;
-                        for (int i = 0; i < percentages.AsArray.Count; i++)
+                        for (int i = 0; i < percentages.Count; i++)
                         {
                             total += percentages[i];
                             if (total > rand)
@@ -108,7 +108,7 @@ namespace AlreNor.Services.DevTools
                 }
                 // Groups 0 to 25 map to the letters A to Z. A higher index is logged and reported
                 // as A.
-                string groupLetter = GetLettersArray(groupId);
+                string groupLetter = GetGroupLetter(groupId);
 
                 AnalyticsCenter.SendEvent("ABTEST_"+key+"_"+ groupLetter, AnalyticsCenter.PROVIDERS.UNITY | AnalyticsCenter.PROVIDERS.FACEBOOK | AnalyticsCenter.PROVIDERS.WEB_GL | AnalyticsCenter.PROVIDERS.ANSWERS| AnalyticsCenter.PROVIDERS.GAME_ANALYTICS);
 
@@ -124,17 +124,14 @@ namespace AlreNor.Services.DevTools
         /// Returns a single letter for the group index, used as the suffix of the analytics event
         /// name.
         /// </summary>
-        private static string GetLettersArray(int index)
+        private static string GetGroupLetter(int index)
         {
             if (index >= 26)
             {
                 UnityEngine.Debug.LogError("ABTesting : Their is more than 26 groups defined in one ab test key");
                 return "A";
             }
-            string letterList = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            char[] letterArray = letterList.ToCharArray();
-
-            return letterArray[index].ToString();
+            return "ABCDEFGHIJKLMNOPQRSTUVWXYZ"[index].ToString();
         }
 
         private static ABTesting Instance = new ABTesting();

@@ -36,9 +36,9 @@ namespace AlreNor.Services.MetaGame
                         prm.Reject(new AlreNorError(ERROR_STATUS.UNKNOWN_ERROR, "Could not parse JSONObject."));
                         return;
                     }
-                    foreach(JSONObject obj in array)
+                    foreach(JSONObject userJson in array)
                     { 
-                        result.Add(new User(obj));
+                        result.Add(new User(userJson));
                     }
                     prm.Resolve(result);
                 }
@@ -49,7 +49,7 @@ namespace AlreNor.Services.MetaGame
         public static IPromise<APIResponse> ImportAllFacebookFriends(bool forceAdd)
         {
             // Fetch and add are chained, so a failure in either step rejects the returned promise.
-            return FetchAllFacebookriends().Then(
+            return FetchAllFacebookFriends().Then(
                 (array) =>
                 {
                     return AddFacebookFriends(array, forceAdd);
@@ -57,20 +57,20 @@ namespace AlreNor.Services.MetaGame
             );
         }
 
-        public static IPromise<JSONArray> FetchAllFacebookriends()
+        public static IPromise<JSONArray> FetchAllFacebookFriends()
         {
             FBDelegate Call = new FBDelegate("/me/friends?fields=id");
             Call.StartCall();
 
             return Call.ResultPromise.Then(
-                (dir) =>
+                (response) =>
                 {
-                    var data = dir["data"].AsArray;
+                    var data = response["data"].AsArray;
                     var array = new JSONArray();
                     // Only the id strings are kept, giving a flat array such as ["1","2"].
-                    foreach(JSONObject o in data)
+                    foreach(JSONObject friend in data)
                     {
-                        array.Add(o["id"].AsString);
+                        array.Add(friend["id"].AsString);
                     }
                     return array;
                 }
@@ -90,7 +90,7 @@ namespace AlreNor.Services.MetaGame
             var call = (forceAdd) ? "/friendship/add/facebook/friends" : "/friendship/add/facebook";
             // The ids are sent as one string holding the serialized array, not as a nested JSON
             // array.
-            var param = new JSONObject().Accumulate("facebook_ids", facebookIds.ToString()) as JSONObject;
+            var param = new JSONObject().Accumulate("facebook_ids", facebookIds.ToString());
             return RequestHandler.Post(call, param);
         }
 

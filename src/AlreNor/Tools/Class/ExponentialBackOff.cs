@@ -23,11 +23,11 @@ namespace AlreNor.Tools.Class{
 		/// <summary>
 		/// The action receives the number of failures so far, which is zero when called from Start.
 		/// </summary>
-		public ExponentialBackOff(Action<int> actionToRepeat, float intitialTimeToWait, float multiplicator, int maximumRepetition = int.MaxValue) {
+		public ExponentialBackOff(Action<int> actionToRepeat, float initialTimeToWait, float multiplicator, int maximumRepetition = int.MaxValue) {
 			_actionToRepeat = actionToRepeat;
 			_multiplicator = multiplicator;
 			_maximumRepetition = maximumRepetition;
-			_initialTimeToWait = intitialTimeToWait;
+			_initialTimeToWait = initialTimeToWait;
 
 			Reset();
 		}

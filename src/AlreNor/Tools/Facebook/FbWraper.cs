@@ -9,7 +9,7 @@ namespace AlreNor.Tools.Facebook
 {
 	public class FBDelegate
 	{
-		private FacebookDelegate<IGraphResult> Deleg;
+		private FacebookDelegate<IGraphResult> graphCallback;
 		private Promise<JSONObject> resultPromise;
 		private readonly string route;
 		private readonly Dictionary<string, string> parameters;
@@ -23,7 +23,7 @@ namespace AlreNor.Tools.Facebook
 				parameters = new Dictionary<string, string> ();
 			this.parameters = parameters;
 
-			Deleg = (IGraphResult result) =>
+			graphCallback = (IGraphResult result) =>
 				{
 					if (result.Cancelled || !String.IsNullOrEmpty(result.Error) || result.ResultDictionary == null)
 					{
@@ -31,9 +31,7 @@ namespace AlreNor.Tools.Facebook
 						return;
 					}
 
-					JSONObject userInfos = JSONNode.Parse(result.RawResult).AsObject;
-
-					resultPromise.Resolve(userInfos);
+					resultPromise.Resolve(JSONNode.Parse(result.RawResult).AsObject);
 				};
 
 		}
@@ -41,7 +39,7 @@ namespace AlreNor.Tools.Facebook
 		public void StartCall ()
 		{
 			AlreNor.Tools.Unity.MainThreadExecutor.ExecuteInUpdate (() => {
-				FB.API (route, HttpMethod.GET, Deleg, parameters);
+				FB.API (route, HttpMethod.GET, graphCallback, parameters);
 			});
 		}
 	}

@@ -34,8 +34,7 @@ namespace AlreNor.Services.DevTools.Cache
 
         public bool IsValid()
         {
-            double timeStamp = DataCache.GetTimeStamp();
-            return Data != null && (_lifetime < 0 || (timeStamp - _date) < _lifetime);
+            return Data != null && (_lifetime < 0 || (DataCache.GetTimeStamp() - _date) < _lifetime);
         }
 
         public bool IsValid(out JSONNode data)
@@ -114,7 +113,7 @@ namespace AlreNor.Services.DevTools.Cache
                 return null;
             }
 
-            var result = FromCache ? Data.AsArray[0].AsObject.ConvertInto<T>(id) : (Data.AsArray[0] as T) != null ? (T)Data.AsArray[0] : null;
+            var result = FromCache ? Data.AsArray[0].AsObject.ConvertInto<T>(id) : Data.AsArray[0] as T;
             // Replaces the raw node with the converted object, so later calls return the same
             // instance without converting again.
             Data.AsArray[0] = result;

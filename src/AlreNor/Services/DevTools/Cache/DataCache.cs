@@ -32,12 +32,12 @@ namespace AlreNor.Services.DevTools.Cache
         private static readonly Thread MainThread = Thread.CurrentThread;
         private static readonly DateTime JAN1_ST1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        public static bool IsInitiliazed = false;
+        public static bool IsInitialized = false;
         
 
         /// <summary>
         /// Loads the list of removable keys once. The null check on _keysToRemove stops a second
-        /// call from reloading it, even though IsInitiliazed is public and can be reset.
+        /// call from reloading it, even though IsInitialized is public and can be reset.
         /// </summary>
         private static void Initialize()
         {
@@ -60,7 +60,7 @@ namespace AlreNor.Services.DevTools.Cache
                 }
             }
 
-            IsInitiliazed = true;
+            IsInitialized = true;
         }
 
         #region RAW VALUE
@@ -116,8 +116,7 @@ namespace AlreNor.Services.DevTools.Cache
         #region ONE
         public static void CacheOne<T>(string key, T obj, long time = -1, TIME_UNIT timeUnit = TIME_UNIT.Milliseconds, bool keepOnLogout = false, WorkspaceSettings.ENVIRONMENT? environment = null) where T : JSONBasedClass, new()
         {
-            List<T> list = new List<T>(){ obj };
-            CacheList(key, list, time, timeUnit, keepOnLogout, environment);
+            CacheList(key, new List<T>(){ obj }, time, timeUnit, keepOnLogout, environment);
         }
 
         public static T GetOne<T>(string key, bool forceReset = false, WorkspaceSettings.ENVIRONMENT? environment = null) where T : JSONBasedClass, new()
@@ -164,9 +163,7 @@ namespace AlreNor.Services.DevTools.Cache
         public static void CacheJSONObject(string key, JSONObject jsonObj, long time = -1, TIME_UNIT timeUnit = TIME_UNIT.Milliseconds, bool keepOnLogout = false, WorkspaceSettings.ENVIRONMENT? environment = null)
         {
             // Objects are stored as a one-element array. GetJSONObject reads index 0 back.
-            var array = new JSONArray() { jsonObj };
-
-            CacheJSONArray(key, array, time, timeUnit, keepOnLogout, environment);
+            CacheJSONArray(key, new JSONArray() { jsonObj }, time, timeUnit, keepOnLogout, environment);
         }
 
         public static JSONObject GetJSONObject(string key, bool forceReset = false, WorkspaceSettings.ENVIRONMENT? environment = null)
@@ -197,7 +194,7 @@ namespace AlreNor.Services.DevTools.Cache
                 _cacheData[GetCacheKey(key, environment)] = cachedData;
             }
 
-            Action onMainThed = () =>
+            Action onMainThread = () =>
             {
                 StoreData(key, cachedData.ToString(), environment);
 
@@ -216,7 +213,7 @@ namespace AlreNor.Services.DevTools.Cache
                 }
             };
 
-            ExecuteOnMainThread(onMainThed);
+            ExecuteOnMainThread(onMainThread);
         }
 
         public static JSONArray GetJSONArray(string key, bool forceReset = false, WorkspaceSettings.ENVIRONMENT? environment = null)
@@ -383,8 +380,7 @@ namespace AlreNor.Services.DevTools.Cache
         private static string GetData(string key, WorkspaceSettings.ENVIRONMENT? environment = null)
         {
             key = GetCacheKey(key, environment);
-            string value = ReadOnMainThread(() => PlayerPrefs.GetString(key, null));
-            return value;
+            return ReadOnMainThread(() => PlayerPrefs.GetString(key, null));
         }
             
         private static void StoreData(string key, string value, WorkspaceSettings.ENVIRONMENT? environment = null)
@@ -434,7 +430,7 @@ namespace AlreNor.Services.DevTools.Cache
         #region UTILS
         private static void CheckIfInitialized()
         {
-            if (!IsInitiliazed)
+            if (!IsInitialized)
             {
                 Initialize();
             }

@@ -281,7 +281,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 
 				if (token == null)
 				{
-					return (ActionToken)null;
+					return null;
 				}
 				return new ActionToken(ACTION_ID.DISPLAY_REWARDED, token);
 			});

@@ -23,7 +23,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 
 		private Promise<string> rewardedShowPromise;
 		private Promise<bool> rewardedLoadingPromise;
-		private string rewardedEnded = null;
+		private string rewardToken = null;
 
 		/// <summary>
 		/// The cached consent value is an index into this array, so reordering or inserting entries
@@ -41,18 +41,15 @@ namespace AlreNor.Services.ExternalServices.Ads
 
 		public void Init(string appleId, string androidId)
 		{
-			string gameId = null;
 			// Only the Android ID is used, so the Apple ID never reaches the SDK.
-			gameId = androidId;
-
-			if (gameId == null)
+			if (androidId == null)
 			{
 				throw new Exception("Missing ID for your platform");
 			}
 
 			// Must run before any load or show call; the listeners below are attached only after
 			// this.
-			IronSource.Agent.init (gameId, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER);
+			IronSource.Agent.init (androidId, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER);
 
 			GameObject eventsObj = new GameObject ("IronSourceEvents");
 			// The SDK delivers its callbacks through this component, so it has to survive scene
@@ -320,7 +317,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 
 			rewardedShowPromise = new Promise<string> ();
 			// Cleared on every new show so a reward from an earlier ad cannot count for this one.
-			rewardedEnded = null;
+			rewardToken = null;
 
 			Time.timeScale = 0;
 			IronSource.Agent.showRewardedVideo ();
@@ -352,7 +349,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 				}
 
 				// Resolves to the reward token, or to null if no reward callback arrived.
-				rewardedShowPromise.Resolve (rewardedEnded);
+				rewardedShowPromise.Resolve (rewardToken);
 			}).Run ();
 		}
 
@@ -360,7 +357,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 		void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
 		{
 			Debug.Log ("IRONSOURCE : REWARDED AD REWARDED");
-			rewardedEnded = "token";
+			rewardToken = "token";
 			// IronSourceRewardedVideo has been viewed and the user should be rewarded
 		}
 

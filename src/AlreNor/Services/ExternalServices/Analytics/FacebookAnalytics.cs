@@ -32,7 +32,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 
         public void SendEvent(string key, Dictionary<string, object> parameters = null)
         {
-            bool manyParams = false;
+            bool withoutValue = false;
             float eventValue = 0.0f;
 
             // A key such as "level:3:hard" becomes event "level" with parameters name="3" and
@@ -41,7 +41,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
             string eventName = keys[0];
             if (parameters == null)
             {
-                manyParams = true;
+                withoutValue = true;
                 parameters = new Dictionary<string, object>();
             }
 
@@ -68,11 +68,11 @@ namespace AlreNor.Services.ExternalServices.Analytics
             }
             else
             {
-                manyParams = true;
+                withoutValue = true;
             }
 
             // Without a "value" entry the event is logged with a null value, not zero.
-            if (manyParams)
+            if (withoutValue)
             {
                 FB.LogAppEvent(eventName, null, parameters);
             }

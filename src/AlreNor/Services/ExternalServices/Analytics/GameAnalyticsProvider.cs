@@ -32,8 +32,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
         /// </summary>
         public void Init()
         {
-            GameObject go = new GameObject("GameAnalytics");
-            go.AddComponent<GameAnalytics>();
+            new GameObject("GameAnalytics").AddComponent<GameAnalytics>();
             GameAnalytics.Initialize();
         }
 

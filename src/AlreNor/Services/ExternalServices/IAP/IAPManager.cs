@@ -182,9 +182,9 @@ namespace AlreNor.Services.ExternalServices.IAP
 		{
 			string CurrencyCode = purchaseEventArgs.purchasedProduct.metadata.isoCurrencyCode;
 
-			var _receipt = (Dictionary<string, object>)MiniJson.JsonDecode (purchaseEventArgs.purchasedProduct.receipt);
-			if (_receipt != null) { 
-				string Payload = (string)_receipt ["Payload"];
+			var unifiedReceipt = (Dictionary<string, object>)MiniJson.JsonDecode (purchaseEventArgs.purchasedProduct.receipt);
+			if (unifiedReceipt != null) { 
+				string Payload = (string)unifiedReceipt ["Payload"];
 
 				string ProductId = purchaseEventArgs.purchasedProduct.definition.id;
 				//https://docs.unity3d.com/Manual/UnityIAPPluginsIAPReceipts.html
@@ -195,7 +195,7 @@ namespace AlreNor.Services.ExternalServices.IAP
 				// Only Google Play's payload is JSON; the App Store's and the fake store's are not.
 				Dictionary<string, object> payloadDict = MiniJson.JsonDecode (Payload) as Dictionary<string, object>;
 				if (payloadDict == null) {
-					CompletedIosPurchase (ProductId, CurrencyCode, 1, UnitPrice, _receipt ["TransactionID"] as string, Payload);
+					CompletedIosPurchase (ProductId, CurrencyCode, 1, UnitPrice, unifiedReceipt ["TransactionID"] as string, Payload);
 					return;
 				}
 				string receipt = (string)payloadDict ["json"];

@@ -24,7 +24,7 @@ namespace AlreNor.Services.ExternalServices.LiveOps
             {
                 if (response.Data == null || response.Data[key] == null)
                 {
-                    return (JSONObject)null;
+                    return null;
                 }
                 return response.Data[key].AsObject;
             });

@@ -24,7 +24,7 @@ namespace AlreNor.Services.GameTools.FeedbackHaptic
         private static void _prepareFeedbackGenerator(int id) { }
         private static void _releaseFeedbackGenerator(int id) { }
         private static void _triggerFeedbackGenerator(int id, bool advanced) {
-			if (EnableForAndroid && id >= 3){
+			if (EnableForAndroid && id >= (int)FeedbackHapticType.ImpactHeavy){
 				Handheld.Vibrate();
 			}
 		}

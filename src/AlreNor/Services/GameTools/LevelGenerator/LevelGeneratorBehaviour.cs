@@ -58,8 +58,7 @@ namespace AlreNor.Services.GameTools.LevelGenerator
 
 		public PatternDescriptor Spawn(Dictionary<string, object> data)
 		{
-			PatternDescriptor descriptor = PatternChooser.GetPattern(data);
-			return PatternSpawner.SpawnPattern(descriptor);
+			return PatternSpawner.SpawnPattern(PatternChooser.GetPattern(data));
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 					continue;
 				}
 
-				int whileIndex = 0;
+				int attempts = 0;
 				// Each pass asks for the same index again, so the retries only repeat the same
 				// lookup.
 				do
@@ -107,9 +107,9 @@ namespace AlreNor.Services.GameTools.PatternSpawner
 					{
 						pattern = pattern.CheckBeforeSpawn();
 					}
-					whileIndex++;
+					attempts++;
 				}
-				while (pattern == null && whileIndex < 10);
+				while (pattern == null && attempts < 10);
 
 				if (pattern == null)
 				{

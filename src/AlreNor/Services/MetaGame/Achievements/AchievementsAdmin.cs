@@ -26,7 +26,7 @@ namespace AlreNor.Services.MetaGame.Achievements
         {
             // If this request fails, the rejection propagates and no reload happens.
             return DataLoader.GetOne<JSONObjectClass>(path: "/admin/application/module/update", json: achievementsJson, cacheIn: Cache.TIME_UNIT.Hours,
-                cacheTime: 3).Then(category =>
+                cacheTime: 3).Then(updateResponse =>
             {
                 // Force a reload so the returned catalogue reflects the update instead of a cached
                 // copy; the update's own response is discarded.

@@ -72,8 +72,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         /// </summary>
         public IPromise Init(CROSSPROMOTION_TYPE crossPromotionType)
         {
-            List<CROSSPROMOTION_TYPE> lst = new List<CROSSPROMOTION_TYPE>() {crossPromotionType};
-            return Init(lst);
+            return Init(new List<CROSSPROMOTION_TYPE>() { crossPromotionType });
         }
 
         /// <summary>

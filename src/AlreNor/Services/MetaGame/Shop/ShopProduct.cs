@@ -273,7 +273,7 @@ namespace AlreNor.Services.MetaGame.Shop
             // This resolves with the current count even when the add was refused, so callers
             // cannot tell a refusal from the result alone.
             return TryAddQuantity(quantity, useCompensation).Then(
-                (addQuantity) => Promise<int>.Resolved(Quantity)
+                (added) => Promise<int>.Resolved(Quantity)
             );
         }
         
@@ -306,7 +306,7 @@ namespace AlreNor.Services.MetaGame.Shop
         public IPromise<int> SetQuantity(int quantity, bool useCompensation)
         {
             return TrySetQuantity(quantity, useCompensation).Then(
-                addQuantity => Quantity
+                wasSet => Quantity
             );
         }
         public IPromise<bool> TrySetQuantity(int quantity, bool useCompensation)
@@ -339,11 +339,11 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public IPromise<int> OfferCompensation(int quantity)
         {
-            JSONArray jsonValue = new JSONArray() { 10, 50, 300, 1000 };
+            JSONArray coinsPerCopyByLevel = new JSONArray() { 10, 50, 300, 1000 };
             // Level indexes this table, so each LEVELS value maps to one rate: SILVER 10, GOLD 50,
             // EPIC 300, LEGENDARY 1000 coins per copy. For example, refusing 3 GOLD copies pays 50
             // * 3 = 150 coins.
-            int compensation = (int) jsonValue[(int) Level] * quantity;
+            int compensation = (int) coinsPerCopyByLevel[(int) Level] * quantity;
             return MoneyController.Earn(CURRENCY.COINS, compensation, TransactionSource.NONE).Then<int>(
                 (wallet) =>
                 {
@@ -375,14 +375,14 @@ namespace AlreNor.Services.MetaGame.Shop
             bool hasChanged = false;
             // With keepUserData, the player's own state (count and activation) survives a
             // catalogue refresh.
-            List<string> userLists = new List<string>() { "Quantity", "Activated"};
+            List<string> userPropertyNames = new List<string>() { "Quantity", "Activated"};
             // These entries must match property names exactly; names with no matching property are
             // skipped. Properties with private setters are assigned through reflection.
-            List<string> allLists = new List<string>() { "CategoryId", "ProductId", "Level", "Promotion", "IconURL", "NameLocale", "Name", "Assets", "Prices", "Quantity", "Activated", "NotBuyable", "NotInChest", "Released", "Order", "Tags", "CategoryFields", "CustomData" };
-            foreach (var fieldName in allLists)
+            List<string> propertyNames = new List<string>() { "CategoryId", "ProductId", "Level", "Promotion", "IconURL", "NameLocale", "Name", "Assets", "Prices", "Quantity", "Activated", "NotBuyable", "NotInChest", "Released", "Order", "Tags", "CategoryFields", "CustomData" };
+            foreach (var propertyName in propertyNames)
             {
-                if(userLists.Contains(fieldName) && keepUserData) { continue; }
-                PropertyInfo propertyInfo = shopProduct.GetType().GetProperty(fieldName);
+                if(userPropertyNames.Contains(propertyName) && keepUserData) { continue; }
+                PropertyInfo propertyInfo = shopProduct.GetType().GetProperty(propertyName);
                 if (propertyInfo == null) { continue; }
                 var otherValue = propertyInfo.GetValue(shopProduct);
                 var currentValue = propertyInfo.GetValue(this);

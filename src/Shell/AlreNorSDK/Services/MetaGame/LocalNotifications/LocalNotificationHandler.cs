@@ -209,22 +209,22 @@ namespace Shell.AlreNorSDK.Services.MetaGame.LocalNotifications
             if (i >= notifs.Count)
                 return DateTime.Now;
 
-            DateTime res = DateTime.Now;
+            DateTime now = DateTime.Now;
             Notif notif = notifs[i];
             switch (notif.timeUnit)
             {
                 case LOCALNOTIFICATION_UNIT.Years:
-                    return res.AddYears(notif.duration);
+                    return now.AddYears(notif.duration);
                 case LOCALNOTIFICATION_UNIT.Months:
-                    return res.AddMonths(notif.duration);
+                    return now.AddMonths(notif.duration);
                 case LOCALNOTIFICATION_UNIT.Days:
-                    return res.AddDays(notif.duration);
+                    return now.AddDays(notif.duration);
                 case LOCALNOTIFICATION_UNIT.Hours:
-                    return res.AddHours(notif.duration);
+                    return now.AddHours(notif.duration);
                 case LOCALNOTIFICATION_UNIT.Minutes:
-                    return res.AddMinutes(notif.duration);
+                    return now.AddMinutes(notif.duration);
                 default:
-                    return res.AddSeconds(notif.duration);
+                    return now.AddSeconds(notif.duration);
             }
         }
 
