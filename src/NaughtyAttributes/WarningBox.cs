@@ -27,8 +27,3 @@ namespace NaughtyAttributes
 		White
 	}
 }
-
-namespace UnityEngine.UI.Extensions
-{
-    public enum NavigationMode { Auto, Manual }
-}
