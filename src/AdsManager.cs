@@ -63,7 +63,7 @@ public class AdsManager : MonoBehaviour
         // Runs before anything else in Init, and only the first time per cache.
         CheckJailbreak ();
 
-        HasNoAds = (bool) DataCache.GetValue (_noAdsKey, new JSONBool (false));
+        HasNoAds = DataCache.GetValue (_noAdsKey, new JSONBool (false));
 
         //Init Ads
         AdsCenter.SetCustomGDPR (_popup, _rgpdCanvas);
@@ -128,19 +128,19 @@ public class AdsManager : MonoBehaviour
                     return SubscriptionManager.Instance.Init(false)
                         .Then((b) =>
                         {
-                            bool fromCache = false;
+                            bool storeSubscribed = false;
                             for (int i = 0; i < _noAdsBundles.Count; i++)
                             {
                                 if(SubscriptionManager.Instance.IsSubscribed(_noAdsBundles[i]))
                                 {
-                                    fromCache = true;
+                                    storeSubscribed = true;
                                 }
                             }
 
                             // The cached no-ads flag survives only if the store confirms at least
                             // one bundle is subscribed. A stale cache with no live subscription
                             // turns no-ads off.
-                            HasNoAds = HasNoAds && fromCache;
+                            HasNoAds = HasNoAds && storeSubscribed;
 
                             if (HasNoAds)
                             {
@@ -354,7 +354,7 @@ public class AdsManager : MonoBehaviour
     {
         var key = "JailbreakAlreadyChecked";
 
-        if ((bool) DataCache.GetValue (key, new JSONBool (false)))
+        if (DataCache.GetValue (key, new JSONBool (false)))
         {
             return;
         }

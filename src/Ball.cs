@@ -33,15 +33,15 @@ public class Ball : MonoBehaviour
     public IEnumerator Win()
     {
         // Coroutine for the win
-        int random = UnityEngine.Random.Range(2, 5);
+        int burstCount = UnityEngine.Random.Range(2, 5);
 
         // Emiting particules
-        StartCoroutine(WinController.Instance.Emit(_transform, _spriteRenderer.color, random, _isPlayer));
+        StartCoroutine(WinController.Instance.Emit(_transform, _spriteRenderer.color, burstCount, _isPlayer));
 
-        while (random > 0)
+        while (burstCount > 0)
         {
             yield return StaticWaitForSeconds.wfs0_15;
-            random--;
+            burstCount--;
         }
 
         // Then disable component

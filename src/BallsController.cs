@@ -71,11 +71,11 @@ public class BallsController : MonoBehaviour
         }
 
         // For this index
-        int index = _leagueUpgradable.GetCurrentNbMarble() - nbMarbleLimited + 1;
+        int nbBallListToSpawn = _leagueUpgradable.GetCurrentNbMarble() - nbMarbleLimited + 1;
 
         for (int i = 0, n = BallList.Count; i < n; i++)
         {
-            if (i < index)
+            if (i < nbBallListToSpawn)
             {
                 BallList[i].Spawn(_spawnPositions[i + nbMarbleLimited]);
                 BallList[i].gameObject.SetActive(true);
@@ -99,10 +99,10 @@ public class BallsController : MonoBehaviour
         List<Ball> balls = new List<Ball>();
 
         // Get every visible balls regarding the league
-        int index = _leagueUpgradable.GetCurrentNbMarble();
+        int nbLeagueMarbles = _leagueUpgradable.GetCurrentNbMarble();
         // This takes the first league-count entries of BallList, independent of how many
         // SpawnBalls activated.
-        for (int i = 0; i < index; i++)
+        for (int i = 0; i < nbLeagueMarbles; i++)
         {
             balls.Add(BallList[i]);
         }
@@ -143,9 +143,7 @@ public class BallsController : MonoBehaviour
         if(go == null)
             return;
 
-        var childrenGo = go.GetChildren();
-
-        foreach (var child in childrenGo)
+        foreach (var child in go.GetChildren())
         {
             _spawnPositions.Add(child.transform.position);
         }

@@ -1,5 +1,4 @@
 using System.Collections;
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using GameSession.VIP;
@@ -50,7 +49,7 @@ public class CustomAdsManager : AdsManager
         base.Init();
         Instance = this;
 
-        EventListenerCenter.Default.SubscribeUntilDestroy<bool>(ConsoleDisplayEvents.ConsoleStatusChangedNotification, gameObject, new Action<bool>((bool consoleEnabled) =>
+        EventListenerCenter.Default.SubscribeUntilDestroy<bool>(ConsoleDisplayEvents.ConsoleStatusChangedNotification, gameObject, consoleEnabled =>
         {
             // Banner calls are skipped until AdsCenter is initialized. Opening the console hides
             // the banner and closing it shows it again.
@@ -60,7 +59,7 @@ public class CustomAdsManager : AdsManager
                 AlreNor.Services.ExternalServices.Ads.AdsCenter.Instance.HideBanner();
             else
                 AlreNor.Services.ExternalServices.Ads.AdsCenter.Instance.DisplayBanner();
-        }));
+        });
     }
 
     public IEnumerator AddAdsTimeCoins(double gain)
@@ -103,8 +102,8 @@ public class CustomAdsManager : AdsManager
             {
                 if (seen)
                 {
-                    double tmp = DataCache.GetTimeStamp() - now;
-                    double adsTimeCoins = _coinsController.GetAdsTimeCoins(tmp / 1000f);
+                    double elapsedMs = DataCache.GetTimeStamp() - now;
+                    double adsTimeCoins = _coinsController.GetAdsTimeCoins(elapsedMs / 1000f);
                     StartCoroutine(AddAdsTimeCoins(adsTimeCoins));
 
                     // In group 3, seeing an interstitial restores the base delays. A seen rewarded
@@ -155,8 +154,8 @@ public class CustomAdsManager : AdsManager
             {
                 _gameController.DoubleWelcomeBack();
 
-                double tmp = DataCache.GetTimeStamp() - now;
-                double adsTimeCoins = _coinsController.GetAdsTimeCoins(tmp / 1000f);
+                double elapsedMs = DataCache.GetTimeStamp() - now;
+                double adsTimeCoins = _coinsController.GetAdsTimeCoins(elapsedMs / 1000f);
                 StartCoroutine(AddAdsTimeCoins(adsTimeCoins));
 
                 if (_gameController.GetABTestGroup() == 3)
@@ -189,8 +188,8 @@ public class CustomAdsManager : AdsManager
             {
                 _gameController.DoubleRaceEarnings();
 
-                double tmp = DataCache.GetTimeStamp() - now;
-                double adsTimeCoins = _coinsController.GetAdsTimeCoins(tmp / 1000f);
+                double elapsedMs = DataCache.GetTimeStamp() - now;
+                double adsTimeCoins = _coinsController.GetAdsTimeCoins(elapsedMs / 1000f);
                 StartCoroutine(AddAdsTimeCoins(adsTimeCoins));
 
                 if (_gameController.GetABTestGroup() == 3)
@@ -224,8 +223,8 @@ public class CustomAdsManager : AdsManager
             {
                 _spellBehaviour.ActiveMoneyBuff();
 
-                double tmp = DataCache.GetTimeStamp() - now;
-                double adsTimeCoins = _coinsController.GetAdsTimeCoins(tmp / 1000f);
+                double elapsedMs = DataCache.GetTimeStamp() - now;
+                double adsTimeCoins = _coinsController.GetAdsTimeCoins(elapsedMs / 1000f);
                 StartCoroutine(AddAdsTimeCoins(adsTimeCoins));
 
                 if (_gameController.GetABTestGroup() == 3)
@@ -259,8 +258,8 @@ public class CustomAdsManager : AdsManager
             {
                 _spellBehaviour.ActiveCooldownBuff();
 
-                double tmp = DataCache.GetTimeStamp() - now;
-                double adsTimeCoins = _coinsController.GetAdsTimeCoins(tmp / 1000f);
+                double elapsedMs = DataCache.GetTimeStamp() - now;
+                double adsTimeCoins = _coinsController.GetAdsTimeCoins(elapsedMs / 1000f);
                 StartCoroutine(AddAdsTimeCoins(adsTimeCoins));
 
                 if (_gameController.GetABTestGroup() == 3)
@@ -316,8 +315,8 @@ public class CustomAdsManager : AdsManager
             {
                 _coinsController.UpgradeWithAds(_kiwiSelected);
 
-                double tmp = DataCache.GetTimeStamp() - now;
-                double adsTimeCoins = _coinsController.GetAdsTimeCoins(tmp / 1000f);
+                double elapsedMs = DataCache.GetTimeStamp() - now;
+                double adsTimeCoins = _coinsController.GetAdsTimeCoins(elapsedMs / 1000f);
                 StartCoroutine(AddAdsTimeCoins(adsTimeCoins));
 
                 if (_gameController.GetABTestGroup() == 3)
@@ -367,9 +366,9 @@ public class CustomAdsManager : AdsManager
         // popup is now showing.
         if (HasNoAds)
         {
-            bool isClaimed = SimpleDailyReward.CanClaimToday();
-            _dailyrewardPopupGameObject.SetActive(isClaimed);
-            return isClaimed;
+            bool canClaim = SimpleDailyReward.CanClaimToday();
+            _dailyrewardPopupGameObject.SetActive(canClaim);
+            return canClaim;
         }
 
         return false;

@@ -73,7 +73,7 @@ public class DoubleStringify : MonoBehaviour
         if (suffixIndex >= suffixes.Length)
         {
             suffixIndex -= suffixes.Length;
-            string firstLetter = alphabet[Mathf.FloorToInt((float)suffixIndex / (float)alphabet.Length)];
+            string firstLetter = alphabet[Mathf.FloorToInt((float)suffixIndex / alphabet.Length)];
             string secondLetter = alphabet[suffixIndex % alphabet.Length];
             suffix = firstLetter + secondLetter;
         }
@@ -104,7 +104,7 @@ public class DoubleStringify : MonoBehaviour
         if (suffixIndex >= suffixes.Length)
         {
             suffixIndex -= suffixes.Length;
-            string firstLetter = alphabet[Mathf.FloorToInt((float)suffixIndex / (float)alphabet.Length)];
+            string firstLetter = alphabet[Mathf.FloorToInt((float)suffixIndex / alphabet.Length)];
             string secondLetter = alphabet[suffixIndex % alphabet.Length];
             suffix = firstLetter + secondLetter;
         }

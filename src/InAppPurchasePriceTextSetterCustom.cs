@@ -50,21 +50,20 @@ public class InAppPurchasePriceTextSetterCustom : MonoBehaviour
 	/// </summary>
 	public void SetText(string str)
     {
-		var t = GetComponent<Text>();
-		if (t != null)
-			t.text = str;
+		var textUI = GetComponent<Text>();
+		if (textUI != null)
+			textUI.text = str;
 		else
 		{
-			var tmp = GetComponent<TMPro.TextMeshProUGUI>();
-			if (tmp != null)
-				tmp.text = str;
+			var textMP = GetComponent<TMPro.TextMeshProUGUI>();
+			if (textMP != null)
+				textMP.text = str;
 		}
 
 		
 		if (textShadow != null)
 		{
-			var tmp = textShadow;
-			tmp.text = str;
+			textShadow.text = str;
 		}
 	}
 }

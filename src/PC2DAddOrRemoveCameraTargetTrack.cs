@@ -14,10 +14,10 @@ public class PC2DAddOrRemoveCameraTargetTrack : TrackAsset
     {
         foreach (var clip in GetClips())
         {
-            var PC2DAction = clip.asset as PC2DAddOrRemoveCameraTargetClip;
+            var clipAsset = clip.asset as PC2DAddOrRemoveCameraTargetClip;
             // Clips of any other asset type are skipped.
-            if (PC2DAction != null)
-                PC2DAction.ClipReference = clip;
+            if (clipAsset != null)
+                clipAsset.ClipReference = clip;
         }
         
         return ScriptPlayable<PC2DAddOrRemoveCameraTargetMixerBehaviour>.Create(graph, inputCount);

@@ -206,19 +206,19 @@ public class SaveManager : DataSaveModule {
         
         // Fresh lists are built here, so any list reference taken before loading no longer points
         // at the stored data.
-        var upgradableData = json["upgradablesLevels"].AsArray;
-        var upgradableData2 = new List<int>();
-        for (var i = 0; i < upgradableData.Count; i++) {
-            upgradableData2.Add(upgradableData[i]);
+        var jsonArray = json["upgradablesLevels"].AsArray;
+        var values = new List<int>();
+        for (var i = 0; i < jsonArray.Count; i++) {
+            values.Add(jsonArray[i]);
         }
-        _upgradablesLevels = upgradableData2;
+        _upgradablesLevels = values;
 
-        upgradableData = json["coolDowns"].AsArray;
-        upgradableData2 = new List<int>();
-        for (var i = 0; i < upgradableData.Count; i++) {
-            upgradableData2.Add(upgradableData[i]);
+        jsonArray = json["coolDowns"].AsArray;
+        values = new List<int>();
+        for (var i = 0; i < jsonArray.Count; i++) {
+            values.Add(jsonArray[i]);
         }
-        _coolDowns = upgradableData2;
+        _coolDowns = values;
     }
 
     public override JSONObject ToJSON() {

@@ -50,15 +50,13 @@ public class SpawnerController : PatternSpawner.PatternController {
     private void OnValidate() {
         _listPropsBehaviours.Clear();
 
-        var childrenProp = GetComponentsInChildren<PropsBehaviour>();
-        foreach (var child in childrenProp) {
+        foreach (var child in GetComponentsInChildren<PropsBehaviour>()) {
             _listPropsBehaviours.Add(child);
         }
 
         MyTransform = transform;
 
-        var childrenTransform = gameObject.GetChildren();
-        foreach (var child in childrenTransform) {
+        foreach (var child in gameObject.GetChildren()) {
             if (child.CompareTag("END")) {
                 EndObject = child.transform;
             }

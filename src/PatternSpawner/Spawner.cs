@@ -36,7 +36,7 @@ namespace PatternSpawner{
             SpawnStage();
         }
 
-        Dictionary<string, object> dict = new Dictionary<string, object>();
+        Dictionary<string, object> _spawnParameters = new Dictionary<string, object>();
         public void PatternsFixedUpdate()
         {
             // ResetPattern sets the count to zero, which stops stepping until a stage is spawned
@@ -66,9 +66,9 @@ namespace PatternSpawner{
             }
             _currentPatternUsed.Clear();
             // Add throws on an existing key, so the previous spawn chain must have finished and
-            // cleared dict first.
-            dict.Add(PatternSpawnerManager.LEVEL_KEY, _lvl);
-            dict.Add(PatternSpawnerManager.SIZE_KEY, _leagueUpgradable.GetCurrentNbPatterns());
+            // cleared _spawnParameters first.
+            _spawnParameters.Add(PatternSpawnerManager.LEVEL_KEY, _lvl);
+            _spawnParameters.Add(PatternSpawnerManager.SIZE_KEY, _leagueUpgradable.GetCurrentNbPatterns());
             _currentCount = _patternSpawnerManager.GetLengthOfLevel(_lvl);
             _patternSpawnerManager.SetOldEndPosition(_initSpawnTransf);
             SpawnPattern(0);
@@ -76,23 +76,23 @@ namespace PatternSpawner{
 
         public void SpawnPattern(int index = 0)
         {
-            // The same dict is reused for every step, so only the pattern index is replaced.
-            if(dict.ContainsKey(PatternSpawnerManager.PATTERN_KEY))dict.Remove(PatternSpawnerManager.PATTERN_KEY);
-            dict.Add(PatternSpawnerManager.PATTERN_KEY, index);
+            // The same _spawnParameters is reused for every step, so only the pattern index is replaced.
+            if(_spawnParameters.ContainsKey(PatternSpawnerManager.PATTERN_KEY))_spawnParameters.Remove(PatternSpawnerManager.PATTERN_KEY);
+            _spawnParameters.Add(PatternSpawnerManager.PATTERN_KEY, index);
             index++; 
             // Index is counted before this check, so with a length of 3 patterns 0, 1 and 2 are
             // spawned and the fourth call places the finish section.
             if(index > _currentCount){
                 _endGamePatternTransf.position = _patternSpawnerManager.GetOldEndPosition();
-                dict.Clear();
+                _spawnParameters.Clear();
                 // Resets the placement origin so the next stage starts from the initial spawn
                 // point.
                 _patternSpawnerManager.SetOldEndPosition(_initSpawnTransf);
                 return;
             }
             // Each pattern is requested only after the previous one resolves. A failed request is
-            // logged and skipped, so the chain still ends with the finish and a cleared dict.
-            _patternSpawnerManager.SpawnPattern(dict).ThenInMainThread(transf => {
+            // logged and skipped, so the chain still ends with the finish and a cleared _spawnParameters.
+            _patternSpawnerManager.SpawnPattern(_spawnParameters).ThenInMainThread(transf => {
                 _currentPatternUsed.Add(transf.GetComponent<PatternController>());
                 transf.gameObject.SetActive(true);
                 SpawnPattern(index);

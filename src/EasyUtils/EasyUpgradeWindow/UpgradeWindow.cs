@@ -79,9 +79,7 @@ namespace EasyUtils.EasyUpgradeWindow
         {
             // An unknown tab gives -1, which hides every tab and leaves the current window
             // unchanged.
-            int clicked_index = _frames.FindIndex(f => f.tab == clicked_tab);
-
-            OnClickTab(clicked_index);
+            OnClickTab(_frames.FindIndex(f => f.tab == clicked_tab));
         }
 
         private void OnClickTab(int clicked_index)
