@@ -117,9 +117,8 @@ namespace Host
                 bool anyRacing = RacingBalls().Any(b => !_belowGoal.Contains(b) && !b.GetComponent<Rigidbody2D>().isKinematic);
                 if (Finishes.Count > finishedBefore && !anyRacing) break;
             }
-            int finished = Finishes.Count - finishedBefore;
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[host] race: {0} balls finished in {1:0.00} s: {2}",
-                finished, time, string.Join(", ", Finishes.Skip(finishedBefore))));
+                Finishes.Count - finishedBefore, time, string.Join(", ", Finishes.Skip(finishedBefore))));
         }
 
         // ---- Contacts, messages, clicks ----

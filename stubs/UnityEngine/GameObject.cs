@@ -198,8 +198,7 @@ namespace UnityEngine
         /// SendMessage does; with a receiver required, a message nobody takes is logged as an error.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            bool received = Engine.Send(this, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
     }
 }

@@ -85,8 +85,7 @@ namespace UnityEngine
         {
             var content = new FileContent();
             foreach (var pair in Values) content.strings[pair.Key] = pair.Value;
-            string directory = Path.GetDirectoryName(Path.GetFullPath(s_FilePath));
-            Directory.CreateDirectory(directory);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(s_FilePath)));
             File.WriteAllText(s_FilePath, JsonSerializer.Serialize(content, new JsonSerializerOptions { WriteIndented = true }));
         }
     }
