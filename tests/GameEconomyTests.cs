@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>G4-G9 and G13: coins, league, premium, ads, A/B groups, VIP, rating; through the race scene.</summary>
+    /// <summary>Coins, league, premium, ads, A/B groups, VIP, rating; through the race scene.</summary>
     public class GameEconomyTests : TestBase
     {
         RaceScene Scene;
@@ -50,7 +50,7 @@ namespace Tests
         double Coins => (double)F(C, "_coins");
 
         [Fact]
-        public void G4_UpgradeWithCoins()
+        public void UpgradeWithCoins()
         {
             Start(coins: 100);
             S.Click("CoinsController", "UpgradeWave");
@@ -77,7 +77,7 @@ namespace Tests
         [InlineData("UpgradeSlowTime", "freeze", 3)]
         [InlineData("UpgradeMonet", "monet", 4)]
         [InlineData("UpgradeBalls", "marble", 5)]
-        public void G4_LastLevelReadsMax(string method, string name, int index)
+        public void UpgradeToLastLevelReadsMax(string method, string name, int index)
         {
             Start(coins: 100000, level: name == "marble" ? 4 : 9);
             Upgradable u = Scene.Upgrades[name];
@@ -92,7 +92,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G5_LeagueBarThenUpgrade()
+        public void LeagueBarThenUpgrade()
         {
             Start(total: 150);
             Assert.False(On("_buttonNextLeagueGameObject"));
@@ -118,7 +118,7 @@ namespace Tests
         [InlineData(7, "Gold 2", 500)]
         [InlineData(8, "Gold 1", 350)]
         [InlineData(15, "Legend", 2800)]
-        public void G5_LeagueRewardPerLevel(int from, string name, double gain)
+        public void LeagueRewardPerLevel(int from, string name, double gain)
         {
             Start(league: from);
             U.UnlockLeagueButton();
@@ -131,7 +131,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G6_PremiumBuysForThree()
+        public void PremiumBuysForThree()
         {
             Start(premium: 16);
             SceneFiller.Set(C, "_currentGain", 10f);
@@ -154,7 +154,7 @@ namespace Tests
         [InlineData("CoinsController", "BuyPremiumRaceEarnings")]
         [InlineData("CoinsController", "BuyPremiumBonusMoney")]
         [InlineData("CoinsController", "BuyPremiumBonusCooldown")]
-        public void G6_ShortOfThreeOpensVip(string type, string method)
+        public void PremiumShortOfThreeOpensVip(string type, string method)
         {
             Start(premium: 2);
             GameObject vip = (GameObject)Ui("_vipPopupGameObject");
@@ -172,7 +172,7 @@ namespace Tests
         [InlineData("RewardedMoneyBuff")]
         [InlineData("RewardedCooldownBuff")]
         [InlineData("RewardedKiwiCard")]
-        public void G7_RewardedAdGivesItsReward(string m)
+        public void RewardedAdGivesItsReward(string m)
         {
             Start();
             SceneFiller.Set(C, "_currentGain", 10f);
@@ -196,7 +196,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G7_LoadingUntilRewardedReady()
+        public void LoadingUntilRewardedReady()
         {
             IronSourceStandIn.Fill = false;
             Start();
@@ -212,7 +212,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G8_ConsoleSetsGroup()
+        public void ConsoleSetsAbTestGroup()
         {
             Start(group: 2);
             Assert.True(S.Execute("console Debug/ABTestAds index=3"));
@@ -228,7 +228,7 @@ namespace Tests
         [InlineData(1, 0)]
         [InlineData(2, 0)]
         [InlineData(3, 0)]
-        public void G8_InterstitialPacingPerGroup(int group, int expected)
+        public void InterstitialPacingPerGroup(int group, int expected)
         {
             Start(group: group);
             int events = GameAnalytics.Events.Count;
@@ -247,7 +247,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G9_StoreAnswersUnpaid()
+        public void NoAdsStoreAnswersUnpaid()
         {
             StoreStandIn.Prices[RaceScene.NoAdsBundles[0]] = "$2.99";
             AlreNor.Services.DevTools.Cache.DataCache.CacheValue(AdsManager._noAdsKey, new AlreNor.Libs.JSON.JSONBool(true), -1L);
@@ -275,7 +275,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G9_PaidVipThenSubscriptionEnds()
+        public void PaidVipThenSubscriptionEnds()
         {
             StoreStandIn.Prices[RaceScene.NoAdsBundles[1]] = "$4.99";
             Start(premium: 1);
@@ -304,7 +304,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G13_RatingAfterLeagueThreeAndOnRequest()
+        public void RatingAfterLeagueThreeAndOnRequest()
         {
             Start();
             int n = RatingDialog.Requests.Count;

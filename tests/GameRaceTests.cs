@@ -42,7 +42,7 @@ namespace Tests
         Rigidbody2D Rb(string name) => S.Find(name).GetComponent<Rigidbody2D>();
 
         [Fact]
-        public void G1_StartGatesByStageAndClosingVipStartsTheFirstRace()
+        public void StartGatesByStageAndClosingVipStartsTheFirstRace()
         {
             Run();
             Assert.False(On(Ui, "_dashButton") || On(Ui, "_settingsGameObject") || On(Ui, "_vipPopupGameObject"));
@@ -70,7 +70,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_RaceRanksCreditsSavesTheStageAndTheNextRaceFollows()
+        public void RaceRanksCreditsSavesTheStageAndTheNextRaceFollows()
         {
             Run();
             Assert.All(S.GetAll<AreaEffector2D>().Where(e => e.name.StartsWith("Push")), e => Assert.False(e.enabled));
@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_SpellsMoveThePlayerAndTriggersPushWhatTheyTouch()
+        public void SpellsMoveThePlayerAndTriggersPushWhatTheyTouch()
         {
             Run();
             H.Advance(0.5f);
@@ -137,7 +137,7 @@ namespace Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void G10_TimeAwayGivesRacesAndCoinsDoubledByAdOrPremium(bool premium)
+        public void TimeAwayGivesRacesAndCoinsDoubledByAdOrPremium(bool premium)
         {
             Run();
             H.Execute("pause");
@@ -157,7 +157,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G11_SaveSurvivesARestart()
+        public void SaveSurvivesARestart()
         {
             Run();
             Save.CurrentStage = 1;
@@ -174,7 +174,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G12_BackgroundByLeagueAndPlayerColourCycleKeptInTheSave()
+        public void BackgroundByLeagueAndPlayerColourCycleKeptInTheSave()
         {
             Run();
             var cc = S.Get<ColorController>();
@@ -194,7 +194,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G19_TimelineClipsAddThenRemoveACameraTargetWhenPlaybackCrossesTheirStart()
+        public void TimelineClipsAddThenRemoveACameraTargetWhenPlaybackCrossesTheirStart()
         {
             S = RaceScene.Build();
             Transform target = S.Find("Flag").transform;
@@ -231,7 +231,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G21_PropsRotateSlideResetAndStartAnimationsOffset()
+        public void PropsRotateSlideResetAndStartAnimationsOffset()
         {
             Run();
             Transform rot = S.Find("Rotating").transform, mover = S.Find("Mover").transform, phys = S.Find("Physical").transform;
@@ -263,7 +263,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G22_SpawnerChainsTheStagePatternsAndPutsTheFinishAfterTheLast()
+        public void SpawnerChainsTheStagePatternsAndPutsTheFinishAfterTheLast()
         {
             Run();
             H.Advance(0.1f);

@@ -16,7 +16,7 @@ using UA = UnityEngine.Analytics.Analytics;
 
 namespace Tests
 {
-    /// <summary>G14 GDPR, G15 local notifications, G16 analytics.</summary>
+    /// <summary>GDPR, local notifications, analytics.</summary>
     public class GameServicesTests : TestBase
     {
         public GameServicesTests()

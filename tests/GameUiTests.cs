@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>G17 tutorials, onboarding; G18 number format; G20 links in text.</summary>
+    /// <summary>Tutorials, onboarding; number format; links in text.</summary>
     public class GameUiTests : TestBase
     {
         static T F<T>(object target, string field)

@@ -22,26 +22,26 @@ namespace Tests
         }
 
         [Fact]
-        public void S1_DataCache_KeepsEntriesAcrossRestart_AndRemoves()
+        public void DataCache_KeepsEntriesAcrossRestart_AndRemoves()
         {
-            DataCache.CacheValue("s1v", "hi");
-            DataCache.CacheOne("s1o", new Item { Name = "one" });
-            DataCache.CacheList("s1l", new List<Item> { new Item { Name = "a" }, new Item { Name = "b" } });
-            DataCache.CacheDictionary("s1d", new Dictionary<string, Item> { { "x", new Item { Name = "c" } } });
-            DataCache.CacheValue("s1kept", 7, keepOnLogout: true);
+            DataCache.CacheValue("value", "hi");
+            DataCache.CacheOne("one", new Item { Name = "one" });
+            DataCache.CacheList("list", new List<Item> { new Item { Name = "a" }, new Item { Name = "b" } });
+            DataCache.CacheDictionary("dictionary", new Dictionary<string, Item> { { "x", new Item { Name = "c" } } });
+            DataCache.CacheValue("kept", 7, keepOnLogout: true);
             Restart();
-            DataCache.GetJSONArray("s1o", out CachedData stored);
+            DataCache.GetJSONArray("one", out CachedData stored);
             Assert.Same(stored.Extract<Item>(), stored.Extract<Item>());
-            Assert.Equal("hi", (string)DataCache.GetValue("s1v"));
-            Assert.Equal("one", DataCache.GetOne<Item>("s1o").Name);
-            Assert.Equal("a,b", string.Join(",", DataCache.GetList<Item>("s1l").Select(i => i.Name)));
-            Assert.Equal("c", DataCache.GetDictionary<Item>("s1d")["x"].Name);
-            DataCache.RemoveOne("s1v");
-            Assert.Null(DataCache.GetValue("s1v"));
+            Assert.Equal("hi", (string)DataCache.GetValue("value"));
+            Assert.Equal("one", DataCache.GetOne<Item>("one").Name);
+            Assert.Equal("a,b", string.Join(",", DataCache.GetList<Item>("list").Select(i => i.Name)));
+            Assert.Equal("c", DataCache.GetDictionary<Item>("dictionary")["x"].Name);
+            DataCache.RemoveOne("value");
+            Assert.Null(DataCache.GetValue("value"));
             DataCache.RemoveAll();
-            Assert.Null(DataCache.GetList<Item>("s1l"));
-            Assert.False(DataCache.HasDataKey("s1o"));
-            Assert.Equal(7, (int)DataCache.GetValue("s1kept"));
+            Assert.Null(DataCache.GetList<Item>("list"));
+            Assert.False(DataCache.HasDataKey("one"));
+            Assert.Equal(7, (int)DataCache.GetValue("kept"));
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // S3 LevelGenerator and the deck picks it rests on.
+    // LevelGenerator and the deck picks it rests on.
     public class SdkLevelTests : TestBase
     {
         class Chunk : PatternDescriptor

@@ -47,7 +47,7 @@ namespace Tests
             + (multi ? "true" : "false") + ",\"fields\":[{\"name\":\"color\"}]}}").AsObject;
 
         [Fact]
-        public void S10_ShopProductRoundTripPricesAssetsThresholdsAndRef()
+        public void ShopProductRoundTripPricesAssetsThresholdsAndRef()
         {
             Server.SetRoute("/shop/category", "{\"category\":{\"multi_ownership\":true,\"fields\":[{\"name\":\"color\"}]}}");
             var p = new ShopProduct(Product("hats"));
@@ -75,7 +75,7 @@ namespace Tests
         }
 
         [Fact]
-        public void S11_SearchUsersInSessionAndImportFacebookFriends()
+        public void SearchUsersInSessionAndImportFacebookFriends()
         {
             Server.SetRoute("/auth/login", Login);
             Server.SetRoute("/friendship/search", "{\"users\":[{\"id\":\"7\",\"first_name\":\"Ann\"}]}");
@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void S12_AchievementsAdminUpdateThenReload()
+        public void AchievementsAdminUpdateThenReload()
         {
             Server.SetRoute("/admin/application/module/update", "{}");
             Server.SetRoute("/achievements/all", "{\"achievements\":{\"a9\":{\"thresholds\":[{\"prize\":{\"category_id\":\"c\",\"product_id\":\"p\"}}]}}}");
@@ -105,7 +105,7 @@ namespace Tests
         }
 
         [Fact]
-        public void S13_FbWraperInitLogInAndGraphCalls()
+        public void FbWraperInitLogInAndGraphCalls()
         {
             FbWraper.Init();
             Assert.True(FB.IsInitialized);

@@ -31,7 +31,7 @@ namespace Tests
         }
 
         [Fact]
-        public void S2_ABTesting_ForcedGroupIsKeptAndReported()
+        public void ABTesting_ForcedGroupIsKeptAndReported()
         {
             Assert.True(Ab("abJob", "{\"abJob\":{\"GROUP\":1," + Configs + "}}").config.Has("b"));
             Assert.Equal("{\"key\":\"abJob\"}", Server.Posted.Last().body);
@@ -79,7 +79,7 @@ namespace Tests
         [InlineData(FeedbackHapticType.ImpactMedium, 0)]
         [InlineData(FeedbackHapticType.ImpactHeavy, 1)]
         [InlineData(FeedbackHapticType.NotificationSuccess, 1)]
-        public void S6_Haptics_HeavyAndUpVibrate(FeedbackHapticType type, int vibrations)
+        public void Haptics_HeavyAndUpVibrate(FeedbackHapticType type, int vibrations)
         {
             bool was = FeedbackHapticHandler.EnableForAndroid;
             FeedbackHapticHandler.EnableForAndroid = true;
@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public void S14_BackOff_RetriesAfterGrowingDelaysThenGivesUp()
+        public void BackOff_RetriesAfterGrowingDelaysThenGivesUp()
         {
             var calls = new List<int>();
             var backOff = new ExponentialBackOff(calls.Add, 1f, 2f, 3);
@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void S16_RewardedLoader_FiresWhenRewardedLoads_UntilDestroyed()
+        public void RewardedLoader_FiresWhenRewardedLoads_UntilDestroyed()
         {
             var loader = new GameObject("loader").AddComponent<RewardedLoaderBehaviour>();
             int fired = 0;

@@ -12,7 +12,7 @@ using LAW = PatternSpawner.LAW_TYPE;
 
 namespace Tests
 {
-    // S4 pattern spawner and its laws, S5 pooling, S15 upgrade window tabs.
+    // The pattern spawner and its laws, pooling, upgrade window tabs.
     public class SdkToolsTests : TestBase
     {
         class Block : PatternController
