@@ -458,14 +458,9 @@ namespace AlreNor.Services.DevTools.Cache
         /// </summary>
         private static T ReadOnMainThread<T>(Func<T> read)
         {
-            if (MainThread.Equals(Thread.CurrentThread))
-            {
-                return read();
-            }
-
             T result = default(T);
             ManualResetEventSlim done = new ManualResetEventSlim();
-            MainThreadExecutor.ExecuteInUpdate(() =>
+            ExecuteOnMainThread(() =>
             {
                 try
                 {
